@@ -1,0 +1,3 @@
+public interface ColisionableZep : Colisionable {
+  void OneDown();
+}

@@ -1,0 +1,3 @@
+public enum GameTypeEnum {
+	BombHangar, AllvsAll, BringDownZep, ProtectZep, BombCarriers, CaptureCarriers
+}

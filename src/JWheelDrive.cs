@@ -1,0 +1,1 @@
+public enum JWheelDrive { Front, Back, All };

@@ -1,0 +1,81 @@
+/*
+ * Runs the bombing mission: Start gives the plane 12 bombs, collects every HangarCollider under
+ * the enemy airport and registers s1 as a distance object. Update then drops the hangars flagged
+ * as destroyed and reports success once the list is empty.
+ */
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public class M3Script : MonoBehaviour
+{
+    private WarningMessages warnings;
+    private MissionManager missionManager;
+    public SeekSteer s1;
+    public ArrayList hangars = new ArrayList();
+
+
+    // Use this for initialization
+    void Start()
+    {
+        this.missionManager = (MissionManager)GameObject.Find("MissionManager").GetComponent(typeof(MissionManager));
+        this.warnings = missionManager.warnings;
+
+        MovingAirplane man = (MovingAirplane)GameObject.Find("airplane").GetComponent(typeof(MovingAirplane));
+        man.initNumberOfBombs = 12;
+        man.numberOfBombs = 12;
+
+        GameObject ap = (GameObject)missionManager.objectList["airportenemy"];
+        bool activeaps = ap.active;
+        if (!activeaps)
+        {
+            // GetComponentsInChildren skips inactive objects here, so the airport is activated
+            // briefly to find its hangars and then returned to its earlier state.
+            ap.SetActiveRecursively(true); //need it :-()
+        }
+        hangars.AddRange(ap.GetComponentsInChildren(typeof(HangarCollider)));
+        if (!activeaps)
+        {
+            ap.SetActiveRecursively(false); //need it :-()
+        }
+        man.AddDistanceObject(s1.gameObject);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // The early return on an empty list means success is reported only on the frame the last
+        // hangar is removed.
+        if (hangars.Count == 0)
+        {
+            return;
+        }
+        // Destroyed hangars are gathered first and removed afterwards, because changing an
+        // ArrayList during foreach throws.
+        ArrayList destroyed = null;
+        foreach (HangarCollider h in hangars)
+        {
+            if (h.destroyed)
+            {
+                if (destroyed == null)
+                {
+                    destroyed = new ArrayList();
+                }
+                destroyed.Add(h);
+            }
+        }
+
+        if (destroyed != null && destroyed.Count > 0)
+        {
+            foreach (HangarCollider h in destroyed)
+            {
+                hangars.Remove(h);
+            }
+        }
+        if (hangars.Count == 0)
+        {
+            missionManager.MissionAccomplished();
+            SmartFoxManager.UnlockAchievement(873782, "Mission 3 Completed");
+        }
+    }
+}

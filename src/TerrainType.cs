@@ -1,0 +1,1 @@
+public enum TerrainType { Sun, Rain, Snow };

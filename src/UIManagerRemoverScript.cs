@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIManagerRemoverScript : MonoBehaviour {
+	
+	void Awake ()
+	{
+		DestroyImmediate(gameObject);
+	}
+}

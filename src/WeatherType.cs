@@ -1,0 +1,1 @@
+public enum WeatherType { Sun, Rain, Snow };

@@ -1,0 +1,4 @@
+public enum eWrapMode {
+    ONCE,
+    LOOP
+};
