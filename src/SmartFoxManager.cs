@@ -403,6 +403,7 @@ public class SmartFoxManager {
     public string ConnectionIP
     {
     	get{
+			if (ip == null || ip==string.Empty) ip=PlayerPrefs.GetString("serverip");
 			if (ip == null || ip==string.Empty){
 				try{
     				switch (UnityEngine.Random.Range(0, 3)){
