@@ -60,6 +60,11 @@ public class MainMenu : MonoBehaviour {
 		panel.BringIn("Menu");
 	}
 
+	public void Upgrade () {
+		PlayClick();
+		SmartFoxManager.Instance.PurchaseUpgrade();
+	}
+
 	public void RequestRoom () {
 	}
 }

@@ -36,6 +36,7 @@ public class UpgradeButton : MonoBehaviour {
 				multiplayer.Text = "0"+LanguageScript.getLanguage("PercentReady");
 				playButton.Text = multiplayer.Text;
 			}
+			Invoke("loadAssetBundle",1);
 		}
 	}
 	

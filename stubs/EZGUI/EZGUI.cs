@@ -103,7 +103,7 @@ public class UIPanelManager : MonoBehaviour
 		foreach (Transform child in transform)
 			if (child.name != panelName && child.gameObject.active) child.gameObject.SetActiveRecursively(false);
 		Transform panel = transform.Find(panelName);
-		if (panel != null) panel.gameObject.SetActiveRecursively(true);
+		if (panel != null && !panel.gameObject.active) panel.gameObject.SetActiveRecursively(true);
 	}
 }
 

@@ -38,6 +38,8 @@ namespace UnityEngine
 				return values;
 			}
 		}
+		// Host side: what is stored now.
+		public static Dictionary<string, object> All { get { return new Dictionary<string, object>(Values); } }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }

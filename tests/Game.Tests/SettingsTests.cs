@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,10 +8,9 @@ public class SettingsTests
 	[Fact]
 	public void FirstStartAsksForSettingsAndSavesDefaults()
 	{
-		string prefs = Start.PrefsFile();
-		Start.Fresh(prefs);
+		Play play = new Play();
 		Assert.True(SmartFoxManager.Instance.askForSettings);
-		PlayerPrefs.FilePath = prefs;
+		PlayerPrefs.FilePath = play.Prefs;
 		Assert.Equal(SmartFoxManager.versionString, PlayerPrefs.GetString("version"));
 		Assert.Equal(1, PlayerPrefs.GetInt("displayClouds"));
 	}
@@ -29,7 +27,7 @@ public class SettingsTests
 		PlayerPrefs.SetInt("MaxMission", 3);
 		PlayerPrefs.SetString("serverip", "127.0.0.1");
 		PlayerPrefs.Save();
-		Start.Fresh(prefs);
+		new Play(prefs);
 		SmartFoxManager settings = SmartFoxManager.Instance;
 		Assert.False(settings.askForSettings);
 		Assert.Equal(0.65f, SmartFoxManager.RealSensitivity, 3);
