@@ -17,6 +17,8 @@ public static class Host {
 		// The project's layer collision matrix: the player's own parts do not collide with each other.
 		Physics.IgnoreLayerCollision(LayerMask.NameToLayer("myself"), LayerMask.NameToLayer("myself"));
 		Engine.RegisterScene("Menu", MenuScene.Load);
+		Engine.RegisterScene("BaseScene", BaseScene.Load);
+		MissionScenes.Register();
 		Bundles.Register();
 		Application.LoadLevelAdditive("Menu");
 		Engine.Step();
@@ -121,9 +123,11 @@ public static class Host {
 		foreach (string s in GUI.Screen) {
 			output.WriteLine(s);
 		}
-		List<string> playing = new List<string>();
+		List<string> playing = new List<string>(), emitting = new List<string>();
 		foreach (GameObject g in Engine.SceneObjects()) {
 			if (!g.active) continue;
+			GUITexture image = g.guiTexture;
+			if (image != null && image.enabled && image.texture != null) output.WriteLine("image " + g.name + " at " + g.transform.position);
 			GUIText t = g.guiText;
 			if (t != null && t.enabled && t.text != "") output.WriteLine("text " + g.name + ": " + t.text.Replace("\n", " / "));
 			AutoSpriteControlBase c = g.GetComponent<AutoSpriteControlBase>();
@@ -134,10 +138,20 @@ public static class Host {
 			if (st != null && st.Text != "" && g.GetComponent<AutoSpriteControlBase>() == null && (g.transform.parent == null || g.transform.parent.GetComponent<AutoSpriteControlBase>() == null)) {
 				output.WriteLine("label " + g.name + ": " + st.Text.Replace("\n", " / "));
 			}
+			ParticleEmitter particles = g.particleEmitter;
+			if (particles != null && particles.emit) emitting.Add(g.name);
 			foreach (AudioSource a in g.GetComponents<AudioSource>()) {
 				if (a.isPlaying) playing.Add(a.clip != null ? a.clip.name : g.name);
 			}
 		}
 		if (playing.Count > 0) output.WriteLine("playing: " + string.Join(", ", playing.ToArray()));
+		if (emitting.Count > 0) output.WriteLine("emitting: " + string.Join(", ", emitting.ToArray()));
+		GameObject plane = GameObject.Find("airplane");
+		MovingAirplane player = plane != null ? plane.GetComponent<MovingAirplane>() : null;
+		if (player != null && player.movingCharacter != null) {
+			output.WriteLine(string.Format(CultureInfo.InvariantCulture, "player: at {0} speed {1:F0} km/h height {2:F0} m{3}{4}",
+				plane.transform.position, player.getSpeed(), player.movingCharacter.height,
+				player.closeUp ? ", cockpit view" : ", chase view", player.isAirplaneGrounded() ? ", on the ground" : ""));
+		}
 	}
 }

@@ -151,7 +151,8 @@ public static class MenuScene {
 		s.airplanesST = Airplanes;
 		s.platform = Build.Obj("platform", rotating, Vector3.zero).transform;
 		s.lockedLabel = Build.Text(g, "Locked", "Locked").gameObject;
-		s.loading = Build.Label(g, "selectionLoading", "Loading...");
+		s.loading = Build.Label(null, "selectionLoading", "Loading...");
+		s.loading.gameObject.active = false;
 		s.title = Build.Text(g, "title", "");
 		s.titlebg = Build.Text(g, "titlebg", "");
 		s.typetl = Build.Text(g, "typetl", "");

@@ -3,6 +3,26 @@
 using UnityEngine;
 
 public static class Prefabs {
+	private static GameObject bomb, enemyBomb;
+
+	// The player's bomb is on the player's own layer, so it does not meet the airplane dropping it.
+	public static GameObject Bomb {
+		get { return bomb ? bomb : (bomb = Engine.BuildAsset(() => MakeBomb("bomb", LayerMask.NameToLayer("myself")))); }
+	}
+
+	public static GameObject EnemyBomb {
+		get { return enemyBomb ? enemyBomb : (enemyBomb = Engine.BuildAsset(() => MakeBomb("enemyBomb", 0))); }
+	}
+
+	private static GameObject MakeBomb (string name, int layer) {
+		GameObject g = new GameObject(name);
+		g.layer = layer;
+		g.AddComponent<Rigidbody>().mass = 5f;
+		g.AddComponent<SphereCollider>().radius = 0.3f;
+		g.AddComponent<BombTrajectory>();
+		return g;
+	}
+
 	public static void Register (AssetBundle bundle) {
 		foreach (string name in MenuScene.Airplanes) {
 			string model = name;

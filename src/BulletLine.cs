@@ -8,19 +8,19 @@ public class BulletLine : MonoBehaviour {
 	void Awake () {
 		origXStarts = transform.localPosition.x;
 		origX = origXStarts;
-		renderer.enabled = false;
+		guiTexture.enabled = false;
 	}
 
 	public void DrawBulletLine () {
 		Vector3 pos = transform.localPosition;
 		pos.x = origX;
 		transform.localPosition = pos;
-		renderer.enabled = true;
+		guiTexture.enabled = true;
 		CancelInvoke("HideBulletLine");
 		Invoke("HideBulletLine", showTime);
 	}
 
 	public void HideBulletLine () {
-		renderer.enabled = false;
+		guiTexture.enabled = false;
 	}
 }

@@ -14,6 +14,9 @@ public class CustomHudManager : MonoBehaviour {
 	public HudTypeEnum HudType {
 		get { return hudType; }
 		set {
+			if (hudType == value) {
+				return;
+			}
 			hudType = value;
 			airplaneHud.gameObject.SetActiveRecursively(value == HudTypeEnum.airplaneHud);
 			tankHud.gameObject.SetActiveRecursively(value == HudTypeEnum.tankHud);

@@ -3,8 +3,8 @@ using UnityEngine;
 public class PropellerManager : MonoBehaviour, Colisionable, EngineManager {
 	public float maxpower = 100f;
 	public float fansurface = 3f;
-	public float trustcoefficient = 0.05f;
-	public float wingAngle = 2f;
+	public float trustcoefficient = 0.0103f;
+	public float wingAngle = -5f;
 	public float maneuver = 1f;
 	public int gunShots = 450;
 	public Transform propeller;

@@ -56,7 +56,7 @@ namespace UnityEngine
 		public static void Label(Rect r, string text) { drawing.Add(text); }
 		public static void Label(Rect r, string text, GUIStyle style) { Label(r, text); }
 		public static void Box(Rect r, string text) { drawing.Add("| " + text.Replace("\n", "\n| ")); }
-		public static void DrawTexture(Rect r, Texture image) { }
+		public static void DrawTexture(Rect r, Texture image) { drawing.Add("(image " + Name(image) + ")"); }
 	}
 
 	public static class Gizmos

@@ -57,6 +57,8 @@ namespace UnityEngine
 			clone.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in map)
 				if (pair.Key is Component) ((Component)pair.Value).CopyFrom((Component)pair.Key, map);
+			foreach (Object o in map.Values)
+				if (o is GameObject) Engine.Activate((GameObject)o);
 			if (position.HasValue) clone.transform.position = position.Value;
 			if (rotation.HasValue) clone.transform.rotation = rotation.Value;
 			Engine.EndLoad();

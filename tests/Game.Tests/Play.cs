@@ -24,6 +24,35 @@ public class Play
 
 	public string Screen() { return Do("show"); }
 
+	// A start past the first one: settings saved (realistic cockpit, unless joystick), the bundles downloaded.
+	public static Play Menu(int maxMission = 0, bool joystick = false)
+	{
+		string prefs = Start.PrefsFile();
+		PlayerPrefs.FilePath = prefs;
+		PlayerPrefs.SetString("version", SmartFoxManager.versionString);
+		PlayerPrefs.SetInt("joystick", joystick ? 1 : 0);
+		PlayerPrefs.SetInt("MaxMission", maxMission);
+		PlayerPrefs.Save();
+		Play play = new Play(prefs);
+		play.Do("seconds 4");
+		return play;
+	}
+
+	// From the main menu into mission n, until the game has started.
+	public string Mission(int n)
+	{
+		return Do("press Practice", "click m" + n + "screenshot", "seconds 4", "click Continue", "seconds 1.5");
+	}
+
+	public static MovingAirplane Player { get { return Find<MovingAirplane>("airplane"); } }
+
+	// Full throttle until the airplane flies.
+	public void TakeOff()
+	{
+		Do("slider Speed 1");
+		for (int i = 0; i < 1000 && (Player.isAirplaneGrounded() || Player.movingCharacter.height < 5f); i++) Do("frames 10");
+	}
+
 	// A scene object by name, shown or not.
 	public static GameObject Find(string name)
 	{
