@@ -3,8 +3,8 @@
 using UnityEngine;
 
 public static class BaseScene {
-	public static readonly Vector3 FriendRunway = new Vector3(0, 0, 0);
-	public static readonly Vector3 EnemyRunway = new Vector3(-1500, 0, -2000);
+	public static readonly Vector3 FriendRunway = new Vector3(0, 0, -5000);
+	public static readonly Vector3 EnemyRunway = new Vector3(-1500, 0, -2500);
 	public const int Ground = 8;
 
 	public static GameObject Box (string name, GameObject parent, Vector3 position, Vector3 size) {
@@ -46,15 +46,16 @@ public static class BaseScene {
 	public static void Load () {
 		GameObject root = Build.Obj("BaseGame", null);
 
+		// Four tiles of ground, the map's area (x -5213..2220, z -6584..849) and a margin around it.
 		GameObject[] terrains = new GameObject[4];
 		for (int i = 0; i < 4; i++) {
-			Vector3 at = new Vector3(2220.2f - 7433.2f * (0.25f + (i % 2) * 0.5f), -5, 848.9f - 7433.2f * (0.25f + (i / 2) * 0.5f));
-			terrains[i] = Box("terrain" + (i + 1), root, at, new Vector3(3716.6f, 10, 3716.6f));
+			Vector3 at = new Vector3(-1500 + (i % 2 == 0 ? 4000 : -4000), -5, -2900 + (i / 2 == 0 ? 4000 : -4000));
+			terrains[i] = Box("terrain" + (i + 1), root, at, new Vector3(8000, 10, 8000));
 			terrains[i].tag = "terrain";
 			terrains[i].layer = Ground;
 			terrains[i].AddComponent<MeshRenderer>();
 		}
-		GameObject water = Box("water", root, new Vector3(600, -4.9f, -600), new Vector3(400, 10, 400));
+		GameObject water = Box("water", root, new Vector3(600, -4.9f, -5600), new Vector3(400, 10, 400));
 		water.layer = Ground;
 		GameObject waterTerrain = Build.Inactive(Build.Obj("waterTerrain", root));
 		GameObject airport = Airport("airport", root, FriendRunway, "takeoff");
@@ -68,14 +69,15 @@ public static class BaseScene {
 			Build.Obj("spawnEnemy", root, EnemyRunway + new Vector3(0, 1.2f, -300)).transform
 		};
 
-		GameObject cloudObject = Build.Obj("Cloud_Generator", root, new Vector3(0, 400, 0));
+		GameObject cloudObject = Build.Obj("Cloud_Generator", root, FriendRunway + new Vector3(0, 400, 0));
 		CloudC clouds = cloudObject.AddComponent<CloudC>();
 		clouds.sunClouds = Build.Obj("sunClouds", cloudObject);
 		clouds.rainClouds = Build.Obj("rainClouds", cloudObject);
 		clouds.snowClouds = Build.Obj("snowClouds", cloudObject);
-		GameObject light = Build.Obj("LightSource", root, new Vector3(0, 100, 0));
+		GameObject light = Build.Obj("LightSource", root, FriendRunway + new Vector3(0, 100, 0));
 		light.AddComponent<Light>();
 		light.AddComponent<CharacterShadow>();
+		GameObject trees = Build.Obj("trees", root);
 		Build.Obj("Camera", root).AddComponent<Camera>();
 		GameObject enemyGun = Build.Obj("enemygun", root);
 		enemyGun.AddComponent<GunTrajectory>();
@@ -147,6 +149,8 @@ public static class BaseScene {
 		HUDFPS hudfps = fps.AddComponent<HUDFPS>();
 		hudfps.screenManager = screen;
 		hudfps.clouds = cloudObject;
+		hudfps.trees = trees;
+		hudfps.shadows = light;
 		hudfps.airport = airport;
 		hudfps.airportEnemy = airportEnemy;
 

@@ -35,13 +35,16 @@ public static class Prefabs {
 		g.layer = LayerMask.NameToLayer("myself");
 		g.AddComponent<Rigidbody>();
 		PropellerManager p = g.AddComponent<PropellerManager>();
-		p.model = Build.Obj("model", g);
+		// The game holds the model pitched 344.24 degrees; the body turns it back level.
+		GameObject body = Build.Obj("body", g);
+		body.transform.localRotation = Quaternion.Euler(360f - 344.2439f, 0, 0);
+		p.model = Build.Obj("model", body);
 		p.model.AddComponent<MeshRenderer>();
-		p.propeller = Build.Obj("propeller", g).transform;
-		p.wheelFR = Wheel(g, "wheelFR", 0.8f, 0.6f);
-		p.wheelFL = Wheel(g, "wheelFL", -0.8f, 0.6f);
-		p.wheelBR = Wheel(g, "wheelBR", 0.05f, -3f);
-		p.wheelBL = Wheel(g, "wheelBL", -0.05f, -3f);
+		p.propeller = Build.Obj("propeller", body).transform;
+		p.wheelFR = Wheel(body, "wheelFR", 0.8f, -1f, 0.6f);
+		p.wheelFL = Wheel(body, "wheelFL", -0.8f, -1f, 0.6f);
+		p.wheelBR = Wheel(body, "wheelBR", 0.05f, 0f, -3f);
+		p.wheelBL = Wheel(body, "wheelBL", -0.05f, 0f, -3f);
 		p.audioSource = new AudioSource[4];
 		for (int i = 0; i < 4; i++) {
 			p.audioSource[i] = Build.Sound(g, "airplane" + i, i == 1 ? 10f : 1f, i == 1);
@@ -52,17 +55,18 @@ public static class Prefabs {
 		p.smoke.emit = false;
 		p.playerLabel = Build.Label(g, "playerLabel", "");
 		foreach (string part in new string[] { "chasis", "wings" }) {
-			GameObject c = Build.Obj(part, g);
+			GameObject c = Build.Obj(part, body);
 			c.layer = g.layer;
+			c.tag = "myself";
 			BoxCollider box = c.AddComponent<BoxCollider>();
-			box.size = part == "wings" ? new Vector3(8f, 0.3f, 1.5f) : new Vector3(1f, 1f, 5f);
+			box.size = part == "wings" ? new Vector3(8f, 0.3f, 1.5f) : new Vector3(1f, 0.8f, 4f);
 		}
 		return g;
 	}
 
-	private static Transform Wheel (GameObject g, string name, float x, float z) {
+	private static Transform Wheel (GameObject g, string name, float x, float y, float z) {
 		GameObject w = Build.Obj(name, g);
-		w.transform.localPosition = new Vector3(x, -1f, z);
+		w.transform.localPosition = new Vector3(x, y, z);
 		return w.transform;
 	}
 }

@@ -39,6 +39,8 @@ public class HUDFPS : MonoBehaviour
 			GameObject.Find("loadingmsg").SetActiveRecursively(false);
 		}
 		GameObject.Find("IntroCamera").SetActiveRecursively(false);
+		((MissionManager)GameObject.Find("MissionManager").GetComponent(typeof(MissionManager))).objectList["airport"] = airport;
+		((MissionManager)GameObject.Find("MissionManager").GetComponent(typeof(MissionManager))).objectList["airportenemy"] = airportEnemy;
 		Debug.Log("Hudfps begin");
 		if (!SmartFoxManager.Instance.displayTerrainDetail)
 		{

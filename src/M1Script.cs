@@ -40,6 +40,8 @@ public class M1Script : MonoBehaviour
         {
             return;
         }
+        // Passing through the current ring (within 20 units of its centre) moves on to the next.
+        if ((setScreen.position - array[currentRing].transform.position).sqrMagnitude < 400f) NextRing();
         //display the arrow only if it's far away from the objectives.
         if ((setScreen.position - array[currentRing].transform.position).sqrMagnitude > 500000f)
         {

@@ -159,6 +159,8 @@ namespace UnityEngine
 			Box(out c, out h, out r);
 			Quaternion inv = Quaternion.Inverse(r);
 			Vector3 lo = inv * (o - c), ld = inv * d;
+			// As in Unity, a ray that starts inside a collider does not hit it.
+			if (Mathf.Abs(lo.x) <= h.x && Mathf.Abs(lo.y) <= h.y && Mathf.Abs(lo.z) <= h.z) return false;
 			float tmin = 0f, tmax = max;
 			int axis = -1; float sign = 0f;
 			for (int i = 0; i < 3; i++)
@@ -208,14 +210,14 @@ namespace UnityEngine
 			float r = SphereRadius;
 			Vector3 m = o - c;
 			float b = Vector3.Dot(m, d), cc = Vector3.Dot(m, m) - r * r;
-			if (cc > 0f && b > 0f) return false;
+			if (cc <= 0f || b > 0f) return false;
 			float disc = b * b - cc;
 			if (disc < 0f) return false;
-			float t = Mathf.Max(0f, -b - Mathf.Sqrt(disc));
+			float t = -b - Mathf.Sqrt(disc);
 			if (t > max) return false;
 			hit.distance = t;
 			hit.point = o + d * t;
-			hit.normal = cc <= 0f ? -d : (hit.point - c).normalized;
+			hit.normal = (hit.point - c).normalized;
 			hit.collider = this;
 			return true;
 		}
@@ -239,6 +241,7 @@ namespace UnityEngine
 		public JointSpring suspensionSpring = new JointSpring { spring = 5500f, damper = 1000f };
 		public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
 		public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
+		private const float RollingResistance = 0.5f;
 		internal bool grounded;
 		internal WheelHit ground;
 		public bool isGrounded { get { return grounded; } }
@@ -272,6 +275,7 @@ namespace UnityEngine
 				body.velocity -= fwd * Mathf.Sign(fwdSpeed) * dv;
 			}
 			if (motorTorque != 0f) body.velocity += fwd * motorTorque / Mathf.Max(1f, body.mass) * dt * 0.25f;
+			else body.velocity -= fwd * Mathf.Sign(fwdSpeed) * Mathf.Min(Mathf.Abs(fwdSpeed), RollingResistance * dt * 0.25f);
 			rpm = fwdSpeed / (2f * Mathf.PI * Mathf.Max(radius, 0.01f)) * 60f;
 		}
 	}

@@ -32,6 +32,7 @@ public static class Start
 			}
 		}
 		foreach (KeyValuePair<FieldInfo, object> f in initial) f.Key.SetValue(null, f.Value);
+		UnityEngine.Random.seed = 1;
 		PlayerPrefs.FilePath = prefsFile;
 	}
 }
