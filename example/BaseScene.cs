@@ -32,12 +32,14 @@ public static class BaseScene {
 		return j;
 	}
 
-	public static GameObject Airport (string name, GameObject parent, Vector3 runway, string runwayName) {
+	// An airport: its runway on the ground layer and three hangars named as the game room's
+	// variables name them (prefix "hf" for team a, "he" for team b).
+	public static GameObject Airport (string name, GameObject parent, Vector3 runway, string runwayName, string hangars) {
 		GameObject airport = Build.Obj(name, parent, runway);
 		GameObject strip = Box(runwayName, parent, runway + new Vector3(0, 0.05f, 0), new Vector3(40, 0.1f, 800));
 		strip.layer = Ground;
 		for (int i = 0; i < 3; i++) {
-			GameObject hangar = Box("hangar" + i, airport, runway + new Vector3(60, 5, -200 + i * 100), new Vector3(30, 10, 40));
+			GameObject hangar = Box(hangars + i, airport, runway + new Vector3(60, 5, -200 + i * 100), new Vector3(30, 10, 40));
 			hangar.AddComponent<HangarCollider>().model = Build.Obj("model", hangar);
 		}
 		return airport;
@@ -58,8 +60,8 @@ public static class BaseScene {
 		GameObject water = Box("water", root, new Vector3(600, -4.9f, -5600), new Vector3(400, 10, 400));
 		water.layer = Ground;
 		GameObject waterTerrain = Build.Inactive(Build.Obj("waterTerrain", root));
-		GameObject airport = Airport("airport", root, FriendRunway, "takeoff");
-		GameObject airportEnemy = Airport("airportenemy", root, EnemyRunway, "takeoffenemy");
+		GameObject airport = Airport("airport", root, FriendRunway, "takeoff", "hf");
+		GameObject airportEnemy = Airport("airportenemy", root, EnemyRunway, "takeoffenemy", "he");
 		GameObject waypoints = Build.Obj("hangarsWaypoint", root);
 		foreach (Transform hangar in airport.transform) {
 			Build.Obj("waypoint", waypoints, hangar.position + Vector3.up * 40);
@@ -118,12 +120,14 @@ public static class BaseScene {
 		network.airplanesST = MenuScene.Airplanes;
 		network.carriers = moving.carriers;
 		network.roads = new BreakableRoad[0];
+		network.chatWindowGO = Build.Inactive(Build.Obj("chat", root));
+		network.chatWindowGO.AddComponent<ChatWindow>();
 		airplayer.airplayerST = MenuScene.Airplanes;
 		airplayer.spawns = spawns;
 		airplayer.airplane = plane.transform;
 		airplayer.targetTransform = target.transform;
 		airplayer.lightSource = light.transform;
-		airplayer.bigBombPrefab = Prefabs.Bomb;
+		airplayer.bigBombPrefab = Prefabs.BigBomb;
 		airplayer.myCamera = cam.transform;
 		screen.movingAirplane = moving;
 		screen.airplayer = airplayer;

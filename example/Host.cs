@@ -18,6 +18,7 @@ public static class Host {
 		Physics.IgnoreLayerCollision(LayerMask.NameToLayer("myself"), LayerMask.NameToLayer("myself"));
 		Engine.RegisterScene("Menu", MenuScene.Load);
 		Engine.RegisterScene("BaseScene", BaseScene.Load);
+		Engine.RegisterScene("Multiplayer", MultiplayerScene.Load);
 		MissionScenes.Register();
 		Bundles.Register();
 		Application.LoadLevelAdditive("Menu");
@@ -85,6 +86,10 @@ public static class Host {
 			}
 			case "touch":
 				Input.SetTouch(0, new Vector2(Number(args[0]), Number(args[1])), (TouchPhase)Enum.Parse(typeof(TouchPhase), args[2], true));
+				Engine.Step();
+				break;
+			case "type":
+				GUI.Type(args[0], rest.Substring(args[0].Length).Trim());
 				Engine.Step();
 				break;
 			case "tilt":

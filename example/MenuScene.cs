@@ -71,6 +71,7 @@ public static class MenuScene {
 		missionManager.mainMenu = mainMenu;
 		mainMenu.missionManager = missionManager;
 		mainMenu.menuBackground = background;
+		mainMenu.myskin = Build.Skin();
 		GameObject panels = Build.Obj("Panels", ui);
 		UIPanelManager panel = panels.AddComponent<UIPanelManager>();
 		mainMenu.panel = panel;
@@ -133,10 +134,10 @@ public static class MenuScene {
 		calibrate.sensitivitySwitch = Build.Control<UISlider>(calibration, "CalibrationSensitivity", calibrate, "sensitivitySwitchChanged");
 		mainMenu.calibration = Build.Inactive(calibration);
 
-		mainMenu.airplaneSelection = AirplaneSelection(missionManager, background);
+		mainMenu.airplaneSelection = AirplaneSelection(missionManager, mainMenu, background);
 	}
 
-	private static AirplaneSelectionMenu AirplaneSelection (MissionManager missionManager, GameObject background) {
+	private static AirplaneSelectionMenu AirplaneSelection (MissionManager missionManager, MainMenu mainMenu, GameObject background) {
 		GameObject rotating = Build.Obj("RotatingCamera", null, new Vector3(0, 2, -6));
 		rotating.AddComponent<Camera>();
 		GameObject g = Build.Obj("AirplaneSelection", rotating);
@@ -151,7 +152,7 @@ public static class MenuScene {
 		s.airplanesST = Airplanes;
 		s.platform = Build.Obj("platform", rotating, Vector3.zero).transform;
 		s.lockedLabel = Build.Text(g, "Locked", "Locked").gameObject;
-		s.loading = Build.Label(null, "selectionLoading", "Loading...");
+		s.loading = Build.Label(null, "loadingmsg", "Loading...");
 		s.loading.gameObject.active = false;
 		s.title = Build.Text(g, "title", "");
 		s.titlebg = Build.Text(g, "titlebg", "");
@@ -180,7 +181,7 @@ public static class MenuScene {
 		s.left = Build.Button(g, "Prev", s, "PrevButton");
 		s.right = Build.Button(g, "Next", s, "NextButton");
 		s.continueButton = Build.Button(g, "Continue", s, "ContinueButtonPressed");
-		s.purchaseButton = Build.Button(g, "BuyPoints", null, "");
+		s.purchaseButton = Build.Button(g, "BuyPoints", mainMenu, "PurchasePoints");
 		Build.Inactive(rotating);
 		return s;
 	}

@@ -3,11 +3,23 @@
 using UnityEngine;
 
 public static class Prefabs {
-	private static GameObject bomb, enemyBomb;
+	private static GameObject bomb, bigBomb, enemyBomb;
 
 	// The player's bomb is on the player's own layer, so it does not meet the airplane dropping it.
 	public static GameObject Bomb {
 		get { return bomb ? bomb : (bomb = Engine.BuildAsset(() => MakeBomb("bomb", LayerMask.NameToLayer("myself")))); }
+	}
+
+	// The bomb that hangs under the airplane in a multiplayer game until it is dropped.
+	public static GameObject BigBomb {
+		get {
+			if (!bigBomb) {
+				bigBomb = Engine.BuildAsset(() => MakeBomb("bigBomb", LayerMask.NameToLayer("myself")));
+				bigBomb.rigidbody.isKinematic = true;
+				bigBomb.GetComponent<BombTrajectory>().bombEnabled = false;
+			}
+			return bigBomb;
+		}
 	}
 
 	public static GameObject EnemyBomb {

@@ -16,7 +16,13 @@ public class Ranks {
 		return 0f;
 	}
 
+	private static readonly Texture2D[] badges = new Texture2D[names.Length];
+
 	public static Texture2D getRankTexture (int rank) {
-		return (Texture2D)Resources.Load("rank" + Mathf.Clamp(rank, 1, names.Length));
+		int i = Mathf.Clamp(rank, 1, names.Length) - 1;
+		if (badges[i] == null) {
+			badges[i] = new Texture2D(16, 16) { name = "rank" + (i + 1) };
+		}
+		return badges[i];
 	}
 }

@@ -827,6 +827,24 @@ public class SmartFoxManager {
 	      	PlayerPrefs.SetInt("AssetVersion", theversion);
 	      	PlayerPrefs.Save();
 		}
+	      else if (cmdName == "planes" || cmdName == "buy" || cmdName == "buyCharacteristic")
+	      {
+	      	// the shop's table: every plane's price, rank needed, owner and characteristics
+	      	characteristics = dataObj.GetSFSArray("planes");
+	      	savings = dataObj.GetInt("savings");
+	      	planes = new int[characteristics.Size()];
+	      	prices = new int[planes.Length];
+	      	bought = new int[planes.Length];
+	      	minrank = new int[planes.Length];
+	      	for (int i = 0; i < planes.Length; i++)
+	      	{
+	      		planes[i] = characteristics.GetSFSObject(i).GetInt("idaviones");
+	      		prices[i] = characteristics.GetSFSObject(i).GetInt("price");
+	      		bought[i] = characteristics.GetSFSObject(i).GetInt("usuario");
+	      		minrank[i] = characteristics.GetSFSObject(i).GetInt("minRankId");
+	      	}
+	      	if (AirplaneSelectionMenu.airplane != null) AirplaneSelectionMenu.airplane.UpdateCharacteristics();
+	      }
 	   	else if (cmdName == "weather")
     	{
     		string txt=dataObj.GetUtfString("weather");

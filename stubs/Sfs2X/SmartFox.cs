@@ -79,6 +79,7 @@ namespace Sfs2X
 		{
 			if (!connected) return;
 			connected = false;
+			UdpInited = false;
 			try { client.Close(); } catch (Exception) { }
 			inbox.Enqueue(new JsonObject { ["t"] = "lost", ["reason"] = "manual" });
 		}
@@ -159,6 +160,7 @@ namespace Sfs2X
 						type = SFSEvent.CONNECTION_LOST;
 						p["reason"] = (string)m["reason"];
 						rooms.Clear();
+						UdpInited = false;
 						break;
 					case "udp":
 						type = SFSEvent.UDP_INIT;

@@ -25,6 +25,8 @@ namespace UnityEngine
 		private static List<string> drawing = new List<string>();
 		private static List<string> shown = new List<string>();
 		private static string click;
+		private static string nextName = "";
+		private static readonly Dictionary<string, string> typed = new Dictionary<string, string>();
 		private static readonly GUISkin defaultSkin = new GUISkin();
 		private static GUISkin current = defaultSkin;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
@@ -36,11 +38,12 @@ namespace UnityEngine
 		public static void Click(string text) { click = text; }
 		public static bool ClickPending { get { return click != null; } }
 		public static void CancelClick() { click = null; }
+		public static void Type(string field, string text) { typed[field] = text; }
 		public static List<string> Screen { get { return new List<string>(shown); } }
 
 		internal static void BeginFrame() { drawing = new List<string>(); matrix = Matrix4x4.identity; }
 		internal static void EndFrame() { shown = drawing; }
-		internal static void Reset() { drawing.Clear(); shown.Clear(); click = null; current = defaultSkin; }
+		internal static void Reset() { drawing.Clear(); shown.Clear(); click = null; typed.Clear(); current = defaultSkin; }
 
 		private static string Name(Texture t) { return t == null ? "(no image)" : t.name; }
 		private static bool Pressed(string text)
@@ -56,6 +59,24 @@ namespace UnityEngine
 		public static void Label(Rect r, string text) { drawing.Add(text); }
 		public static void Label(Rect r, string text, GUIStyle style) { Label(r, text); }
 		public static void Box(Rect r, string text) { drawing.Add("| " + text.Replace("\n", "\n| ")); }
+		public static void SetNextControlName(string name) { nextName = name; }
+		// A text field takes what the host typed into the field of that name.
+		public static string TextField(Rect r, string text)
+		{
+			string name = nextName, input;
+			nextName = "";
+			if (typed.TryGetValue(name, out input)) { typed.Remove(name); text = input; }
+			drawing.Add("[" + name + ": " + text + "]");
+			return text;
+		}
+		public static string PasswordField(Rect r, string text, char mask)
+		{
+			string name = nextName, input;
+			nextName = "";
+			if (typed.TryGetValue(name, out input)) { typed.Remove(name); text = input; }
+			drawing.Add("[" + name + ": " + new string(mask, text.Length) + "]");
+			return text;
+		}
 		public static void DrawTexture(Rect r, Texture image) { drawing.Add("(image " + Name(image) + ")"); }
 	}
 

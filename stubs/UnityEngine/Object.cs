@@ -114,10 +114,22 @@ namespace UnityEngine
 				else foreach (Component c in components.ToArray()) c.Deactivate();
 			}
 		}
+		// The whole hierarchy changes state first; then its scripts hear of it, top down.
 		public void SetActiveRecursively(bool state)
 		{
-			active = state;
-			foreach (Transform child in transform.children.ToArray()) child.gameObject.SetActiveRecursively(state);
+			List<GameObject> changed = new List<GameObject>();
+			Collect(state, changed);
+			foreach (GameObject g in changed)
+			{
+				if (g.destroyed || g.activeSelf != state) continue;
+				if (state) Engine.Activate(g);
+				else foreach (Component c in g.components.ToArray()) c.Deactivate();
+			}
+		}
+		private void Collect(bool state, List<GameObject> changed)
+		{
+			if (activeSelf != state) { activeSelf = state; changed.Add(this); }
+			foreach (Transform child in transform.children) child.gameObject.Collect(state, changed);
 		}
 		public bool CompareTag(string t) { return tag == t; }
 
