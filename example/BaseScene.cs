@@ -45,6 +45,31 @@ public static class BaseScene {
 		return airport;
 	}
 
+	// A carrier of the carrier games: its deck on the ground layer, where the airplane can land.
+	private static CarrierMultiplayerMove Carrier (string name, GameObject root, int index, float side) {
+		Vector3 at = new Vector3(-1500 + side * 1200, 3, -4000);
+		GameObject g = Box(name, root, at, new Vector3(30, 6, 200));
+		g.layer = Ground;
+		CarrierMultiplayerMove carrier = g.AddComponent<CarrierMultiplayerMove>();
+		carrier.path = new Transform[] { Build.Obj(name + "A", root, at).transform, Build.Obj(name + "B", root, at + new Vector3(0, 0, 1500)).transform };
+		carrier.icon = Image(name + "Icon", g, "carrierIcon");
+		carrier.healthBar = Build.Obj("bar", g).transform;
+		GameObject deck = Build.Obj("parenting", g, at + new Vector3(0, 6, 0));
+		deck.AddComponent<BoxCollider>().size = new Vector3(30, 10, 200);
+		deck.collider.isTrigger = true;
+		deck.AddComponent<CarrierMultiplayerParenting>().carrierIndex = index;
+		Build.Inactive(g);
+		return carrier;
+	}
+
+	// A road of the multiplayer map that can be broken.
+	private static BreakableRoad Road (string name, GameObject root, Vector3 at) {
+		BreakableRoad road = Build.Obj(name, root, at).AddComponent<BreakableRoad>();
+		road.road = Build.Obj("intact", road.gameObject);
+		road.broken = Build.Inactive(Build.Obj("broken", road.gameObject));
+		return road;
+	}
+
 	public static void Load () {
 		GameObject root = Build.Obj("BaseGame", null);
 
@@ -110,7 +135,7 @@ public static class BaseScene {
 		gun.AddComponent<GunTrajectory>();
 		moving.audioSource = new AudioSource[] { Build.Sound(plane, "engineStart", 4f, false), Build.Sound(plane, "engine", 10f, true) };
 		moving.spawns = spawns;
-		moving.carriers = new CarrierMultiplayerMove[0];
+		moving.carriers = new CarrierMultiplayerMove[] { Carrier("USSTarawaGameLeft", root, 0, -1), Carrier("USSTarawaGameRight", root, 1, 1) };
 		moving.distanceObjects = new GameObject[0];
 		moving.network = network;
 		moving.targetToFollow = target;
@@ -119,7 +144,7 @@ public static class BaseScene {
 		network.airplayer = airplayer;
 		network.airplanesST = MenuScene.Airplanes;
 		network.carriers = moving.carriers;
-		network.roads = new BreakableRoad[0];
+		network.roads = new BreakableRoad[] { Road("road1", root, FriendRunway + new Vector3(-300, 0.2f, 0)) };
 		network.chatWindowGO = Build.Inactive(Build.Obj("chat", root));
 		network.chatWindowGO.AddComponent<ChatWindow>();
 		airplayer.airplayerST = MenuScene.Airplanes;

@@ -7,8 +7,21 @@ public static class MultiplayerScene {
 		GameObject root = Build.Obj("Multiplayer", null);
 		MultiplayerScript game = root.AddComponent<MultiplayerScript>();
 		GameObject holder = Build.Obj("zeppelinHolder", root, BaseScene.EnemyRunway + new Vector3(0, 250, 0));
-		game.zeppelin = Build.Obj("zeppelin", holder, holder.transform.position).AddComponent<ZeppelinMultiplayerMove>();
-		game.zeppelin.rotorSmokes = new Healthbar[0];
+		GameObject zeppelin = Build.Obj("zeppelin", holder, holder.transform.position);
+		zeppelin.AddComponent<Rigidbody>().useGravity = false;
+		zeppelin.AddComponent<BoxCollider>().size = new Vector3(20, 20, 80);
+		game.zeppelin = zeppelin.AddComponent<ZeppelinMultiplayerMove>();
+		game.zeppelin.healthBar = Build.Obj("zepLifeBar", zeppelin).transform;
+		game.zeppelin.path = new Transform[] { Build.Obj("zepTarget", holder, BaseScene.FriendRunway + new Vector3(60, 150, -100)).transform };
+		game.zeppelin.rotorSmokes = new Healthbar[2];
+		for (int i = 0; i < 2; i++) {
+			GameObject rotor = Build.Obj("zepFan" + (i + 1), zeppelin, zeppelin.transform.position + new Vector3(i == 0 ? -14 : 14, 0, -30));
+			rotor.AddComponent<BoxCollider>().size = new Vector3(4, 4, 4);
+			Healthbar fan = rotor.AddComponent<Healthbar>();
+			fan.fan = Build.Obj("fanBar", rotor).transform;
+			fan.propeller = Build.Obj("propeller", rotor).transform;
+			game.zeppelin.rotorSmokes[i] = fan;
+		}
 		Build.Inactive(holder);
 
 		GameObject level = Build.Obj("Level", root);

@@ -45,11 +45,10 @@ public static class Prefabs {
 	private static GameObject Airplane (string name) {
 		GameObject g = new GameObject("pre" + name);
 		g.layer = LayerMask.NameToLayer("myself");
-		g.AddComponent<Rigidbody>();
+		// As another player's airplane, it flies on the velocity the network reports.
+		g.AddComponent<Rigidbody>().useGravity = false;
 		PropellerManager p = g.AddComponent<PropellerManager>();
-		// The game holds the model pitched 344.24 degrees; the body turns it back level.
 		GameObject body = Build.Obj("body", g);
-		body.transform.localRotation = Quaternion.Euler(360f - 344.2439f, 0, 0);
 		p.model = Build.Obj("model", body);
 		p.model.AddComponent<MeshRenderer>();
 		p.propeller = Build.Obj("propeller", body).transform;
@@ -73,6 +72,8 @@ public static class Prefabs {
 			BoxCollider box = c.AddComponent<BoxCollider>();
 			box.size = part == "wings" ? new Vector3(8f, 0.3f, 1.5f) : new Vector3(1f, 0.8f, 4f);
 		}
+		// The game holds the model pitched 344.24 degrees; the body turns it back level.
+		body.transform.localRotation = Quaternion.Euler(360f - 344.2439f, 0, 0);
 		return g;
 	}
 

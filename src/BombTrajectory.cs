@@ -9,9 +9,13 @@ public class BombTrajectory : MonoBehaviour {
 	public GameObject explosion;
 	private bool exploded;
 
+	// The local player's bomb, dropped: in a multiplayer game it carries the player's id.
 	public void ResetBomb (BombCamera camera) {
 		exploded = false;
 		bombCamera = camera;
+		if (SmartFoxManager.IsConnected()) {
+			playerId = "" + SmartFoxManager.Connection.MySelf.Id;
+		}
 		transform.parent = GameObject.Find("BaseGame").transform;
 		if (bombCamera != null) {
 			bombCamera.FollowBomb(this);

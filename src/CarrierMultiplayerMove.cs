@@ -4,36 +4,67 @@ public class CarrierMultiplayerMove : MonoBehaviour, Colisionable {
 	public enum CarrierSide { Friend, Enemy, Neutral }
 
 	public GameObject icon;
-	public int carrierIndex;
+	public Transform healthBar;
 	public Transform[] path;
 	public float speed = 5f;
-	public float hitsToDie = 10f;
 	private double percentage;
 	private float hl = 10f;
+	private float traveled;
 
+	// Whose carrier it is: the capture bar runs from -1 (team b) to 1 (team a).
 	public CarrierSide CarrierSideType {
 		get {
-			if (percentage == 0) return CarrierSide.Neutral;
-			bool teamA = percentage > 0;
-			return teamA == (SmartFoxManager.getAirplaneTeam() == 0) ? CarrierSide.Friend : CarrierSide.Enemy;
+			if (percentage == 0 || SmartFoxManager.allVsAll) return CarrierSide.Neutral;
+			return (percentage > 0) == (SmartFoxManager.getAirplaneTeam() == 0) ? CarrierSide.Friend : CarrierSide.Enemy;
 		}
 	}
 
 	public double PercentageBar {
 		get { return percentage; }
-		set { percentage = value; }
+		set {
+			percentage = value;
+			Vector3 scale = healthBar.localScale;
+			scale.x = (float)System.Math.Abs(value);
+			healthBar.localScale = scale;
+		}
 	}
 
 	public float hitsLeft {
 		get { return hl; }
-		set { hl = value; }
+		set {
+			hl = value;
+			Vector3 scale = healthBar.localScale;
+			scale.x = Mathf.Max(0f, hl / 10f);
+			healthBar.localScale = scale;
+			if (hl <= 0f) {
+				((NetworkAirplane)GameObject.Find("airplane").GetComponent(typeof(NetworkAirplane))).CarrierDown();
+			}
+		}
 	}
 
+	// Where the carrier is since the game began, along its path.
 	public void ImmediatePositionCarrier () {
-		if (path != null && path.Length > 0) {
-			int index = (int)(SmartFoxManager.gameBegins / 1000f * speed / 100f) % path.Length;
-			transform.position = path[index].position;
+		traveled = SmartFoxManager.gameBegins / 1000f * speed;
+		Move(0f);
+	}
+
+	private void Move (float distance) {
+		traveled += distance;
+		float length = 0f;
+		for (int i = 0; i + 1 < path.Length; i++) length += (path[i + 1].position - path[i].position).magnitude;
+		float d = length > 0f ? Mathf.Repeat(traveled, length) : 0f;
+		for (int i = 0; i + 1 < path.Length; i++) {
+			float leg = (path[i + 1].position - path[i].position).magnitude;
+			if (d <= leg) {
+				transform.position = Vector3.Lerp(path[i].position, path[i + 1].position, leg > 0f ? d / leg : 0f);
+				return;
+			}
+			d -= leg;
 		}
+	}
+
+	void Update () {
+		Move(speed * Time.deltaTime);
 	}
 
 	public void gotHit (float power) {

@@ -5,6 +5,7 @@ public class ChatWindow : MonoBehaviour {
 	private static ChatWindow instance;
 	private List<string> lines = new List<string>();
 	private bool keyboard;
+	private string typing = "";
 
 	public static ChatWindow Instance () {
 		return instance;
@@ -59,6 +60,15 @@ public class ChatWindow : MonoBehaviour {
 	public void OnGUI () {
 		for (int i = 0; i < lines.Count; i++) {
 			GUI.Label(new Rect(5, 5 + i * 16, 300, 16), lines[i]);
+		}
+		if (!keyboard) {
+			return;
+		}
+		GUI.SetNextControlName("Chat");
+		typing = GUI.TextField(new Rect(5, 110, 200, 20), typing);
+		if (GUI.Button(new Rect(210, 110, 50, 20), LanguageScript.getLanguage("Send")) && typing != "") {
+			SmartFoxManager.SendPublicMessage(typing);
+			typing = "";
 		}
 	}
 }

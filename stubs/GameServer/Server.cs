@@ -203,6 +203,13 @@ public partial class Server
 
 	public void SetRoomVar(Room room, string name, object value)
 	{
+		// A zeppelin game starts with the health of the zeppelin's rotors and hull.
+		if (name == "zepBegins" && !room.Vars.ContainsKey("zepLife"))
+		{
+			SetRoomVar(room, "zepFan1", 3.0);
+			SetRoomVar(room, "zepFan2", 3.0);
+			SetRoomVar(room, "zepLife", 20.0);
+		}
 		if (value == null) room.Vars.Remove(name); else room.Vars[name] = value;
 		room.SendAll(new JsonObject { ["t"] = "rvars", ["room"] = room.Id, ["vars"] = new JsonObject { [name] = Typed.Of(value) } }, null);
 	}

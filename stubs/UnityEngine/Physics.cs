@@ -75,8 +75,9 @@ namespace UnityEngine
 		public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z), ForceMode.Force); }
 		public void AddTorque(Vector3 t, ForceMode mode)
 		{
-			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) torque += mode == ForceMode.Force ? t / mass : t;
-			else deltaW += mode == ForceMode.Impulse ? t / mass : t;
+			// Rotational inertia of a body some two units across.
+			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) torque += mode == ForceMode.Force ? t / (mass * 4f) : t;
+			else deltaW += mode == ForceMode.Impulse ? t / (mass * 4f) : t;
 		}
 		public void AddRelativeTorque(Vector3 t) { AddTorque(transform.TransformDirection(t), ForceMode.Force); }
 		public void AddRelativeTorque(float x, float y, float z) { AddRelativeTorque(new Vector3(x, y, z)); }
@@ -257,12 +258,14 @@ namespace UnityEngine
 			if (!grounded) return;
 			ground = new WheelHit { point = h.point, normal = h.normal, collider = h.collider, forwardDir = transform.forward, sidewaysDir = transform.right };
 			float compression = radius + suspensionDistance - h.distance;
-			Vector3 pv = body.velocity;
-			float into = Vector3.Dot(pv, h.normal);
-			// Support: the wheel does not sink; the body does not move into the ground at the wheel.
-			if (into < 0f) body.velocity -= h.normal * into * 0.25f;
-			if (compression > suspensionDistance) body.transform.position += h.normal * (compression - suspensionDistance) * 0.25f;
-			ground.force = suspensionSpring.spring * compression;
+			// The suspension: a spring and a damper push the body off the ground at the wheel (so a
+			// tail wheel tilts it), with a stiff stop past the suspension's travel.
+			Vector3 lever = h.point - body.worldCenterOfMass;
+			float into = Vector3.Dot(body.velocity + Vector3.Cross(body.angularVelocity, lever), h.normal);
+			float k = suspensionSpring.spring, c = Mathf.Max(suspensionSpring.damper, Mathf.Sqrt(k * body.mass));
+			float force = k * compression + (compression > suspensionDistance ? k * 5f * (compression - suspensionDistance) : 0f) - c * into;
+			ground.force = Mathf.Max(0f, force);
+			if (force > 0f) body.AddForceAtPosition(h.normal * force, h.point);
 			Quaternion steer = Quaternion.AngleAxis(steerAngle, transform.up);
 			Vector3 fwd = steer * transform.forward, side = steer * transform.right;
 			float dt = Time.fixedDeltaTime;
@@ -315,7 +318,8 @@ namespace UnityEngine
 			foreach (Collider c in Colliders())
 			{
 				if ((mask & (1 << c.gameObject.layer)) == 0) continue;
-				if (skip != null && c.attachedRigidbody == skip) continue;
+				// A wheel does not stand on what its own body carries.
+				if (skip != null && c.transform.IsChildOf(skip.transform)) continue;
 				RaycastHit h;
 				if (c.Raycast(o, d, max, out h) && (!found || h.distance < best.distance)) { best = h; found = true; }
 			}
@@ -407,13 +411,13 @@ namespace UnityEngine
 			foreach (Rigidbody b in bodies)
 			{
 				if (b.isKinematic) { b.accel = b.deltaV = b.torque = b.deltaW = Vector3.zero; continue; }
+				foreach (WheelCollider w in b.GetComponentsInChildren<WheelCollider>())
+					if (w.enabled && w.attachedRigidbody == b) w.Probe(b);
 				b.velocity += b.deltaV + (b.accel + (b.useGravity ? gravity : Vector3.zero)) * dt;
 				b.angularVelocity += b.deltaW + b.torque * dt;
 				b.accel = b.deltaV = b.torque = b.deltaW = Vector3.zero;
 				b.velocity *= Mathf.Max(0f, 1f - b.drag * dt);
 				b.angularVelocity *= Mathf.Max(0f, 1f - b.angularDrag * dt);
-				foreach (WheelCollider w in b.GetComponentsInChildren<WheelCollider>())
-					if (w.enabled && w.attachedRigidbody == b) w.Probe(b);
 				b.transform.position += b.velocity * dt;
 				if (b.freezeRotation) b.angularVelocity = Vector3.zero;
 				else if (b.angularVelocity.sqrMagnitude > 1e-12f)

@@ -38,7 +38,14 @@ public class MissionTests
 		play.Mission(1);
 		Assert.True(Play.Find("arrow").active);
 		play.TakeOff();
-		Assert.True(Won(play, 8000));
+		M1Script m = Play.Find<M1Script>("M1");
+		foreach (GameObject ring in m.array)
+		{
+			Teleport(ring.transform.position + new Vector3(0, 0, -60), 27f);
+			play.Do("seconds 3");
+			Assert.False(ring.active);
+		}
+		Assert.True(Won(play, 100));
 		Assert.Equal(1, SmartFoxManager.maxMission);
 		Assert.True(PlayerPrefs.GetInt("m1t1") < 200);
 		Assert.Contains("| Landing.", play.Do("seconds 24", "show"));

@@ -16,13 +16,13 @@ public static class Net
 		return new Server(port);
 	}
 
-	// Runs frames until the condition holds (false after five seconds).
-	public static bool Until(Play play, Func<bool> condition)
+	// Runs frames until the condition holds (false after the time, five seconds unless said).
+	public static bool Until(Play play, Func<bool> condition, int milliseconds = 5000)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!condition())
 		{
-			if (clock.ElapsedMilliseconds > 5000) return false;
+			if (clock.ElapsedMilliseconds > milliseconds) return false;
 			play.Do("frames 1");
 			Thread.Sleep(2);
 		}
