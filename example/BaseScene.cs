@@ -133,6 +133,11 @@ public static class BaseScene {
 		GameObject target = Build.Obj("targetToFollow", plane, spawns[0].position + new Vector3(0, 0.6f, -0.5f));
 		GameObject gun = Build.Obj("gun", plane);
 		gun.AddComponent<GunTrajectory>();
+		Build.Obj("fpsGun", plane).AddComponent<GunTrajectory>().power = 1f;
+		TankGunTrajectory tankGun = Build.Obj("tankGun", plane).AddComponent<TankGunTrajectory>();
+		tankGun.tank = plane.rigidbody;
+		tankGun.tankBullet = Prefabs.Shell;
+		tankGun.tankFireShot = Prefabs.Flash;
 		moving.audioSource = new AudioSource[] { Build.Sound(plane, "engineStart", 4f, false), Build.Sound(plane, "engine", 10f, true) };
 		moving.spawns = spawns;
 		moving.carriers = new CarrierMultiplayerMove[] { Carrier("USSTarawaGameLeft", root, 0, -1), Carrier("USSTarawaGameRight", root, 1, 1) };
@@ -153,6 +158,10 @@ public static class BaseScene {
 		airplayer.targetTransform = target.transform;
 		airplayer.lightSource = light.transform;
 		airplayer.bigBombPrefab = Prefabs.BigBomb;
+		airplayer.parachuterPre = Prefabs.Parachuter;
+		airplayer.tankplayer = new GameObject[] { Prefabs.Tank };
+		network.parachutes = new GameObject[] { Prefabs.Parachuter };
+		network.tanks = new GameObject[] { Prefabs.Tank };
 		airplayer.myCamera = cam.transform;
 		screen.movingAirplane = moving;
 		screen.airplayer = airplayer;
@@ -246,6 +255,7 @@ public static class BaseScene {
 		tankHud.targetGUI = Build.Obj("tankTarget", tankHud.gameObject).transform;
 		tankHud.targetGUI.gameObject.AddComponent<MeshRenderer>();
 		tankHud.brakeButton = Build.Obj("tankBrake", tankHud.gameObject);
+		Build.Plain<UIButton>(tankHud.gameObject, "Fire", screen, "FireButtonPress").Text = "Fire";
 		Build.Inactive(tankHud.gameObject);
 
 		PersonHudManager personHud = Build.Obj("personHud", gui).AddComponent<PersonHudManager>();
@@ -255,6 +265,7 @@ public static class BaseScene {
 		personHud.fireText = Build.Text(personHud.gameObject, "personFires", "");
 		personHud.fireText.gameObject.active = false;
 		personHud.targetHud = Build.Obj("personTarget", personHud.gameObject);
+		Build.Plain<UIButton>(personHud.gameObject, "Fire", screen, "FireButtonPress").Text = "Fire";
 		Build.Inactive(personHud.gameObject);
 		moving.rightJoystick = personHud.rightJoystick;
 		screen.rightJoystick = personHud.rightJoystick;

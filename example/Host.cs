@@ -143,6 +143,7 @@ public static class Host {
 			if (st != null && st.Text != "" && g.GetComponent<AutoSpriteControlBase>() == null && (g.transform.parent == null || g.transform.parent.GetComponent<AutoSpriteControlBase>() == null)) {
 				output.WriteLine("label " + g.name + ": " + st.Text.Replace("\n", " / "));
 			}
+			if (g.tag == "enemy" && g.name.EndsWith("(Clone)")) output.WriteLine("enemy " + g.name + " at " + g.transform.position);
 			ParticleEmitter particles = g.particleEmitter;
 			if (particles != null && particles.emit) emitting.Add(g.name);
 			foreach (AudioSource a in g.GetComponents<AudioSource>()) {

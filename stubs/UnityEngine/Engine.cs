@@ -178,6 +178,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			Time.time = 0f;
 			Time.frameCount = 0;
+			clock.Restart();
 			Input.Reset();
 			GUI.Reset();
 			Physics.Reset();

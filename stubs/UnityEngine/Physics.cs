@@ -15,7 +15,7 @@ namespace UnityEngine
 		public int value;
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-		private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "", "", "", "terrain", "", "myself", "enemy" };
+		private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "", "", "", "terrain cast", "", "myself", "enemy" };
 		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
 		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 	}
@@ -263,21 +263,30 @@ namespace UnityEngine
 			Vector3 lever = h.point - body.worldCenterOfMass;
 			float into = Vector3.Dot(body.velocity + Vector3.Cross(body.angularVelocity, lever), h.normal);
 			float k = suspensionSpring.spring, c = Mathf.Max(suspensionSpring.damper, Mathf.Sqrt(k * body.mass));
-			float force = k * compression + (compression > suspensionDistance ? k * 5f * (compression - suspensionDistance) : 0f) - c * into;
+			float force = k * Mathf.Min(compression, suspensionDistance) - c * into;
 			ground.force = Mathf.Max(0f, force);
 			if (force > 0f) body.AddForceAtPosition(h.normal * force, h.point);
+			if (compression > suspensionDistance)
+			{
+				// Past its travel the suspension is a hard stop: the body does not sink through the wheel.
+				float sinking = Vector3.Dot(body.velocity, h.normal);
+				if (sinking < 0f) body.velocity -= h.normal * sinking * 0.25f;
+				body.transform.position += h.normal * (compression - suspensionDistance) * 0.25f;
+			}
 			Quaternion steer = Quaternion.AngleAxis(steerAngle, transform.up);
 			Vector3 fwd = steer * transform.forward, side = steer * transform.right;
 			float dt = Time.fixedDeltaTime;
 			float sideSpeed = Vector3.Dot(body.velocity, side);
 			body.velocity -= side * sideSpeed * Mathf.Clamp01(sidewaysFriction.stiffness * dt * 10f) * 0.25f;
 			float fwdSpeed = Vector3.Dot(body.velocity, fwd);
+			// Torques at the wheel's rim: force = torque / radius.
+			float rim = Mathf.Max(radius, 0.01f);
 			if (brakeTorque > 0f)
 			{
-				float dv = Mathf.Min(Mathf.Abs(fwdSpeed), brakeTorque / Mathf.Max(1f, body.mass) * dt * 0.25f);
+				float dv = Mathf.Min(Mathf.Abs(fwdSpeed), brakeTorque / rim / Mathf.Max(1f, body.mass) * dt);
 				body.velocity -= fwd * Mathf.Sign(fwdSpeed) * dv;
 			}
-			if (motorTorque != 0f) body.velocity += fwd * motorTorque / Mathf.Max(1f, body.mass) * dt * 0.25f;
+			if (motorTorque != 0f) body.velocity += fwd * motorTorque / rim / Mathf.Max(1f, body.mass) * dt;
 			else body.velocity -= fwd * Mathf.Sign(fwdSpeed) * Mathf.Min(Mathf.Abs(fwdSpeed), RollingResistance * dt * 0.25f);
 			rpm = fwdSpeed / (2f * Mathf.PI * Mathf.Max(radius, 0.01f)) * 60f;
 		}

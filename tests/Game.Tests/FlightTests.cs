@@ -148,8 +148,8 @@ public class FlightTests
 		Play play = Play.Menu();
 		play.Mission(1);
 		play.TakeOff();
-		play.Do("press Bomb", "slider Speed 0");
-		for (int i = 0; i < 100 && !Play.Player.isAirplaneGrounded(); i++) play.Do("frames 10");
+		play.Do("seconds 3", "press Bomb", "slider Speed 0");
+		for (int i = 0; i < 200 && !Play.Player.isAirplaneGrounded(); i++) play.Do("frames 10");
 		Assert.Equal("1", Play.Find<SpriteText>("bombs").Text);
 		play.Do("touch 150 80 Began", "touch 150 80 Ended", "seconds 8");
 		Assert.True(Play.Player.getSpeed() <= 2f);

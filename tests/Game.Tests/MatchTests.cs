@@ -18,7 +18,7 @@ public class MatchTests
 		return play;
 	}
 
-	private static void WaitInRoom(Server server, string pilot)
+	public static void WaitInRoom(Server server, string pilot)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!server.Command("players").Contains(pilot + " team a room Game")) {

@@ -1,0 +1,166 @@
+using UnityEngine;
+using Xunit;
+
+public class GroundTests
+{
+	// A pilot downed off the runway of his airport, out with the parachute.
+	private static Play Jumped(Server server, int port, Vector3 over)
+	{
+		Play alpha = MatchTests.Join(port, "a@example.com", "Alpha");
+		server.Command("roomvar tankEnabled int 1");
+		alpha.TakeOff();
+		Rigidbody body = Play.Find("airplane").rigidbody;
+		body.position = over;
+		body.rotation = Quaternion.identity;
+		body.velocity = new Vector3(0, 0, 27);
+		alpha.Do("frames 5");
+		Play.Find<SetScreen>("Main Camera").gotHit(3f);
+		Assert.Contains("| Your airplane is on fire!", alpha.Do("frames 2", "show"));
+		alpha.Do("click Jump");
+		Assert.True(Play.Player.movingCharacter is MovingCharacterParachuter);
+		return alpha;
+	}
+
+	private static Play Landed(Server server, int port)
+	{
+		Play alpha = Jumped(server, port, BaseScene.FriendRunway + new Vector3(300, 60, 0));
+		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("| Choose your vehicle")));
+		return alpha;
+	}
+
+	[Fact]
+	public void ParachuteDriftsDownSteersAndOffersTheVehicles()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		Play alpha = Jumped(server, port, BaseScene.FriendRunway + new Vector3(300, 60, 0));
+		Transform body = Play.Find("airplane").transform;
+		float height = body.position.y;
+		float heading = body.eulerAngles.y;
+		alpha.Do("touch 140 80 Began", "seconds 1", "touch 140 80 Ended");
+		Assert.True(height - body.position.y > 3f && height - body.position.y < 15f);
+		Assert.True(Mathf.Abs(Mathf.DeltaAngle(heading, body.eulerAngles.y)) > 5f);
+		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("| Choose your vehicle")));
+		string choice = alpha.Screen();
+		Assert.Contains("[Airplane]", choice);
+		Assert.Contains("[Walk]", choice);
+		alpha.Do("click Airplane");
+		Assert.True(Play.Player.movingCharacter is MovingCharacterAirplane);
+
+		Play far = Jumped(server, port, BaseScene.FriendRunway + new Vector3(4000, 60, 0));
+		Assert.True(Net.Until(far, () => far.Screen().Contains("You landed at the enemy airport")));
+		Assert.True(Net.Until(far, () => Play.Player.movingCharacter is MovingCharacterAirplane));
+		server.Stop();
+	}
+
+	[Fact]
+	public void CanopyShotThroughDropsThePilot()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		Play alpha = Jumped(server, port, BaseScene.FriendRunway + new Vector3(300, 80, 0));
+		SetScreen screen = Play.Find<SetScreen>("Main Camera");
+		for (int i = 0; i < 7; i++) screen.gotHit(1f, null, null, "canope");
+		Assert.True(Play.Player.isDead());
+		Assert.Equal(0.4f, Play.Find("airplane").rigidbody.drag);
+		server.Stop();
+	}
+
+	[Fact]
+	public void SoldierWalksTurnsJumpsFiresAndTakesTheTank()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		Play alpha = Landed(server, port);
+		alpha.Do("click Walk", "frames 5");
+		MovingCharacterFPS soldier = (MovingCharacterFPS)Play.Player.movingCharacter;
+		Assert.NotNull(soldier.tank);
+		Transform body = Play.Find("airplane").transform;
+		float heading = body.eulerAngles.y;
+		alpha.Do("touch 460 80 Began", "seconds 0.5", "touch 460 80 Ended", "frames 2");
+		Assert.True(Mathf.Abs(Mathf.DeltaAngle(heading, body.eulerAngles.y)) > 20f);
+		float y = body.position.y;
+		alpha.Do("button Jump down", "frames 5", "button Jump up");
+		Assert.True(body.position.y - y > 0.2f);
+		alpha.Do("seconds 2", "press Fire", "frames 2");
+		Assert.Equal("41", Play.Find<SpriteText>("personFires").Text);
+		body.rotation = Quaternion.LookRotation(soldier.tank.transform.position - body.position);
+		alpha.Do("touch 80 150 Began");
+		Assert.True(Net.Until(alpha, () => Play.Player.movingCharacter is MovingCharacterTank));
+		server.Stop();
+	}
+
+	[Fact]
+	public void TankDrivesAimsFiresAndGoesHomeOrSinks()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		Play alpha = Landed(server, port);
+		alpha.Do("click Walk", "frames 5");
+		Play.Find<SetScreen>("Main Camera").InitTank();
+		alpha.Do("seconds 1");
+		Assert.True(Play.Player.movingCharacter is MovingCharacterTank);
+		Assert.True(Play.Find("tankHud").active);
+		alpha.Do("touch 80 150 Began", "seconds 3");
+		Assert.True(Play.Player.getSpeed() > 5f);
+		alpha.Do("touch 80 150 Ended", "touch 440 80 Began", "seconds 1", "touch 440 80 Ended");
+		TankEngineManager tank = (TankEngineManager)Play.Player.rotor;
+
+		Assert.True(Mathf.Abs(Mathf.DeltaAngle(0, tank.torret.localEulerAngles.y)) > 10f);
+
+		TankCollider target = BaseScene.Box("target", null, tank.canon.TransformPoint(0, 0, 30), new Vector3(4, 4, 4)).AddComponent<TankCollider>();
+		alpha.Do("button Fire1 down", "frames 2", "button Fire1 up");
+		Assert.True(Play.Find<ReloadBar>("Reporting").reloading);
+		alpha.Do("seconds 1");
+		Assert.True(target.hitsToDie < 3f);
+
+		Rigidbody body = Play.Find("airplane").rigidbody;
+		body.position = new Vector3(600, 2, -5600);
+		body.velocity = Vector3.zero;
+		Assert.Contains("You are on the water!", alpha.Do("frames 5", "show"));
+		alpha.Do("seconds 8");
+		Assert.True(Play.Player.movingCharacter is MovingCharacterAirplane);
+		server.Stop();
+	}
+
+	[Fact]
+	public void TankStoppedAtTheFriendlyAirportBecomesAnAirplane()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		Play alpha = Landed(server, port);
+		alpha.Do("click Walk", "frames 5");
+		Play.Find<SetScreen>("Main Camera").InitTank();
+		alpha.Do("seconds 1");
+		Rigidbody body = Play.Find("airplane").rigidbody;
+		body.position = BaseScene.FriendRunway + new Vector3(0, 1.5f, 100);
+		body.velocity = Vector3.zero;
+		Assert.True(Net.Until(alpha, () => Play.Player.movingCharacter is MovingCharacterAirplane));
+		server.Stop();
+	}
+
+	[Fact]
+	public void TheOtherPlayerSeesTheParachuterSoldierAndTank()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		string[] script = new string[24];
+		for (int i = 0; i < script.Length; i += 2) { script[i] = "seconds 3"; script[i + 1] = "show"; }
+		OtherPlayer bravo = new OtherPlayer(port, "b@example.com", "Bravo", script);
+		MatchTests.WaitInRoom(server, "Bravo");
+		Engine.Realtime = true;
+		try
+		{
+			Play alpha = Jumped(server, port, BaseScene.FriendRunway + new Vector3(300, 40, 0));
+			Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("| Choose your vehicle"), 15000));
+			alpha.Do("click Walk", "seconds 3");
+			Play.Find<SetScreen>("Main Camera").InitTank();
+			alpha.Do("seconds 4");
+		}
+		finally { Engine.Realtime = false; }
+		string seen = bravo.Finish();
+		Assert.Contains("enemy preParachuter(Clone)", seen);
+		Assert.Contains("enemy preTank(Clone)", seen);
+		server.Stop();
+	}
+}
