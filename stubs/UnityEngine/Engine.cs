@@ -14,7 +14,7 @@ namespace UnityEngine
 		private static readonly List<GameObject> objects = new List<GameObject>();
 		private static readonly List<GameObject> pending = new List<GameObject>();
 		private static readonly List<Invocation> invokes = new List<Invocation>();
-		private static readonly Dictionary<Object, float> doomed = new Dictionary<Object, float>();
+		private static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
 		private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		private static int loading;
 		private static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -75,10 +75,10 @@ namespace UnityEngine
 			if (LevelLoaded != null) LevelLoaded(name);
 		}
 
+		// Destroyed in the order Destroy was called, each at its time.
 		internal static void ScheduleDestroy(Object o, float at)
 		{
-			float t;
-			if (!doomed.TryGetValue(o, out t) || at < t) doomed[o] = at;
+			doomed.Add(new KeyValuePair<Object, float>(o, at));
 		}
 		internal static void AddInvoke(MonoBehaviour m, string method, float delay, float repeat)
 		{
@@ -148,10 +148,10 @@ namespace UnityEngine
 			GUI.BeginFrame();
 			Phase("OnGUI");
 			GUI.EndFrame();
-			foreach (KeyValuePair<Object, float> d in new List<KeyValuePair<Object, float>>(doomed))
+			foreach (KeyValuePair<Object, float> d in doomed.ToArray())
 				if (d.Value <= Time.time)
 				{
-					doomed.Remove(d.Key);
+					doomed.Remove(d);
 					if (d.Key) d.Key.DestroyNow();
 				}
 			AudioSource.Tick();
