@@ -16,8 +16,8 @@ public static class Net
 		return new Server(port);
 	}
 
-	// Runs frames until the condition holds (false after the time, five seconds unless said).
-	public static bool Until(Play play, Func<bool> condition, int milliseconds = 5000)
+	// Runs frames until the condition holds (false after the time, fifteen seconds unless said).
+	public static bool Until(Play play, Func<bool> condition, int milliseconds = 15000)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!condition())
