@@ -57,9 +57,11 @@ namespace Sfs2X
 			client = c;
 			new Thread(() =>
 			{
+				bool opened = false;
 				try
 				{
 					c.Connect(host, port);
+					opened = true;
 					writer = new StreamWriter(c.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
 					connected = true;
 					inbox.Enqueue(new JsonObject { ["t"] = "connection", ["ok"] = true });
@@ -69,7 +71,7 @@ namespace Sfs2X
 				}
 				catch (Exception e)
 				{
-					if (!connected) { inbox.Enqueue(new JsonObject { ["t"] = "connection", ["ok"] = false, ["error"] = e.Message }); return; }
+					if (!opened) { inbox.Enqueue(new JsonObject { ["t"] = "connection", ["ok"] = false, ["error"] = e.Message }); return; }
 				}
 				if (connected) { connected = false; inbox.Enqueue(new JsonObject { ["t"] = "lost", ["reason"] = "unknown" }); }
 			}) { IsBackground = true }.Start();
