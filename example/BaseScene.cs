@@ -83,6 +83,7 @@ public static class BaseScene {
 			terrains[i].AddComponent<MeshRenderer>();
 		}
 		GameObject water = Box("water", root, new Vector3(600, -4.9f, -5600), new Vector3(400, 10, 400));
+		water.collider.isTrigger = true;
 		water.layer = Ground;
 		GameObject waterTerrain = Build.Inactive(Build.Obj("waterTerrain", root));
 		GameObject airport = Airport("airport", root, FriendRunway, "takeoff", "hf");

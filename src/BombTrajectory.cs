@@ -46,6 +46,9 @@ public class BombTrajectory : MonoBehaviour {
 				continue;
 			}
 			Colisionable target = (Colisionable)c.gameObject.GetComponent(typeof(Colisionable));
+			if (target == null && body != null) {
+				target = (Colisionable)body.gameObject.GetComponent(typeof(Colisionable));
+			}
 			if (target != null && !bombed.Contains(target)) {
 				bombed.Add(target);
 				target.gotBombed(playerId);

@@ -18,7 +18,7 @@ public class HangarCollider : MonoBehaviour, Colisionable {
 		destroyed = true;
 		if (model != null) model.SetActiveRecursively(false);
 		if (ruins != null) ruins.SetActiveRecursively(true);
-		if (byWho != null && SmartFoxManager.IsConnected()) {
+		if (byWho != null && SmartFoxManager.IsConnected() && byWho == "" + SmartFoxManager.Connection.MySelf.Id) {
 			NetworkAirplane network = (NetworkAirplane)GameObject.Find("airplane").GetComponent(typeof(NetworkAirplane));
 			network.GotBombed(getName(), byWho);
 		}

@@ -139,6 +139,11 @@ public class MainMenu : MonoBehaviour {
 
 	public void RequestRoom () {
 		SmartFoxManager.room = null;
+		SmartFoxManager.gameBegins = 0;
+		SmartFoxManager.zepBegins = -1;
+		SmartFoxManager.carrierBegins = -1;
+		SmartFoxManager.allVsAll = false;
+		SmartFoxManager.bombCarriers = false;
 		SelectAirplane();
 	}
 

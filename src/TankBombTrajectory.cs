@@ -21,12 +21,18 @@ public class TankBombTrajectory : MonoBehaviour {
 		exploded = true;
 		Vector3 pos = transform.position;
 		foreach (Collider c in Physics.OverlapSphere(pos, radius)) {
+			if (ignoreCollision != null && c.gameObject.tag == ignoreCollision) {
+				continue;
+			}
 			Rigidbody body = c.attachedRigidbody;
 			if (body != null && body.gameObject.name == "airplane") {
 				((SetScreen)GameObject.Find("Main Camera").GetComponent(typeof(SetScreen))).gotHit(power, playerId, null, null);
 				break;
 			}
 			Colisionable target = (Colisionable)c.gameObject.GetComponent(typeof(Colisionable));
+			if (target == null && body != null) {
+				target = (Colisionable)body.gameObject.GetComponent(typeof(Colisionable));
+			}
 			if (target != null) {
 				target.gotHit(power, c.gameObject.name);
 				break;

@@ -43,7 +43,8 @@ public partial class Server
 				// A hangar bombed: the room variable says so, everybody hears who did it.
 				string hangar = Typed.Text(data, "n");
 				int who = Typed.Int(data, "who");
-				if (hangar != null && me.Room.Vars.ContainsKey(hangar) && (string)me.Room.Vars[hangar] == "1") SetRoomVar(me.Room, hangar, "0");
+				if (hangar == null || !me.Room.Vars.ContainsKey(hangar) || (string)me.Room.Vars[hangar] != "1") break;
+				SetRoomVars(me.Room, hangar, "0");
 				me.Room.SendAll(Ext("eo", Typed.Params("id", who)), null);
 				Reward(me.Room.Players.FirstOrDefault(p => p.Id == who), 60, 200);
 				break;
@@ -103,7 +104,7 @@ public partial class Server
 		SetUserVars(p, "currentPoints", current, "points", (int)p.Vars["points"] + points, "requiredPoints", required, "rankid", rank, "savings", p.Savings + money);
 	}
 
-	// The console: roomvar NAME TYPE VALUE | uservar PLAYER NAME TYPE VALUE | ext CMD [KEY=TYPE:VALUE ...]
+	// The console: roomvar NAME TYPE VALUE [NAME TYPE VALUE ...] | uservar PLAYER NAME TYPE VALUE | ext CMD [KEY=TYPE:VALUE ...]
 	// | admin TEXT | mod TEXT | players.
 	public string Command(string line)
 	{
@@ -114,9 +115,15 @@ public partial class Server
 			switch (w[0])
 			{
 				case "roomvar":
-					if (room == null || w.Length < 4) return "no room or usage: roomvar NAME TYPE VALUE";
-					SetRoomVar(room, w[1], Typed.Parse(w[2], string.Join(" ", w.Skip(3))));
-					return "room " + room.Name + ": " + w[1] + " = " + room.Vars[w[1]];
+					if (room == null || w.Length < 4 || (w.Length - 1) % 3 != 0) return "no room or usage: roomvar NAME TYPE VALUE [NAME TYPE VALUE ...]";
+					object[] vars = new object[(w.Length - 1) / 3 * 2];
+					for (int i = 0; i < vars.Length; i += 2)
+					{
+						vars[i] = w[1 + i / 2 * 3];
+						vars[i + 1] = Typed.Parse(w[2 + i / 2 * 3], w[3 + i / 2 * 3]);
+					}
+					SetRoomVars(room, vars);
+					return "room " + room.Name + ": " + string.Join(", ", w.Skip(1).Where((_, i) => i % 3 == 0).Select(n => n + " = " + room.Vars[n]));
 				case "uservar":
 					Player p = players.FirstOrDefault(o => o.Id.ToString() == w[1] || o.Name == w[1]);
 					if (p == null || w.Length < 5) return "no player or usage: uservar PLAYER NAME TYPE VALUE";

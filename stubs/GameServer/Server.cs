@@ -201,17 +201,17 @@ public partial class Server
 		p.Send(m);
 	}
 
-	public void SetRoomVar(Room room, string name, object value)
+	// Variables set together reach the clients in one update.
+	public void SetRoomVars(Room room, params object[] keyValues)
 	{
-		// A zeppelin game starts with the health of the zeppelin's rotors and hull.
-		if (name == "zepBegins" && !room.Vars.ContainsKey("zepLife"))
+		JsonObject vars = new JsonObject();
+		for (int i = 0; i + 1 < keyValues.Length; i += 2)
 		{
-			SetRoomVar(room, "zepFan1", 3.0);
-			SetRoomVar(room, "zepFan2", 3.0);
-			SetRoomVar(room, "zepLife", 20.0);
+			string name = (string)keyValues[i];
+			if (keyValues[i + 1] == null) room.Vars.Remove(name); else room.Vars[name] = keyValues[i + 1];
+			vars[name] = Typed.Of(keyValues[i + 1]);
 		}
-		if (value == null) room.Vars.Remove(name); else room.Vars[name] = value;
-		room.SendAll(new JsonObject { ["t"] = "rvars", ["room"] = room.Id, ["vars"] = new JsonObject { [name] = Typed.Of(value) } }, null);
+		room.SendAll(new JsonObject { ["t"] = "rvars", ["room"] = room.Id, ["vars"] = vars }, null);
 	}
 
 	private Room OpenRoom()

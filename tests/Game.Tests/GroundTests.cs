@@ -79,6 +79,9 @@ public class GroundTests
 		float heading = body.eulerAngles.y;
 		alpha.Do("touch 460 80 Began", "seconds 0.5", "touch 460 80 Ended", "frames 2");
 		Assert.True(Mathf.Abs(Mathf.DeltaAngle(heading, body.eulerAngles.y)) > 20f);
+		Assert.True(Mathf.Abs(soldier.aiming.forward.y) < 0.1f);
+		alpha.Do("touch 400 150 Began", "seconds 0.5", "touch 400 150 Ended", "frames 2");
+		Assert.True(soldier.aiming.forward.y > 0.5f);
 		float y = body.position.y;
 		alpha.Do("button Jump down", "frames 5", "button Jump up");
 		Assert.True(body.position.y - y > 0.2f);
@@ -114,12 +117,41 @@ public class GroundTests
 		alpha.Do("seconds 1");
 		Assert.True(target.hitsToDie < 3f);
 
+		// From the shore, north of the lake, driven south onto the water.
 		Rigidbody body = Play.Find("airplane").rigidbody;
-		body.position = new Vector3(600, 2, -5600);
+		body.position = new Vector3(600, 1.5f, -5380);
+		body.rotation = Quaternion.Euler(0, 270, 0);
 		body.velocity = Vector3.zero;
-		Assert.Contains("You are on the water!", alpha.Do("frames 5", "show"));
-		alpha.Do("seconds 8");
+		alpha.Do("touch 80 150 Began");
+		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("You are on the water!")));
+		alpha.Do("touch 80 150 Ended", "seconds 8");
 		Assert.True(Play.Player.movingCharacter is MovingCharacterAirplane);
+		server.Stop();
+	}
+
+	[Fact]
+	public void TankShellHitsTheOtherPlayersAirplane()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		OtherPlayer bravo = new OtherPlayer(port, "b@example.com", "Bravo", "seconds 15", "show");
+		MatchTests.WaitInRoom(server, "Bravo");
+		Play alpha = Jumped(server, port, BaseScene.EnemyRunway + new Vector3(300, 60, 0));
+		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("| Choose your vehicle")));
+		alpha.Do("click Walk", "frames 5");
+		Play.Find<SetScreen>("Main Camera").InitTank();
+		Assert.True(Net.Until(alpha, () => MatchTests.Avatar("preSopwithCamel") != null));
+		Vector3 target = MatchTests.Avatar("preSopwithCamel").transform.position;
+		Rigidbody body = Play.Find("airplane").rigidbody;
+		body.position = target + new Vector3(0, 0, -25);
+		body.velocity = Vector3.zero;
+		alpha.Do("frames 2");
+		// The shell meets the ground two metres short of the airplane.
+		Transform canon = ((TankEngineManager)Play.Player.rotor).canon;
+		body.rotation = Quaternion.FromToRotation(canon.forward, target - new Vector3(0, 1.3f, 2) - canon.position) * body.rotation;
+		alpha.Do("button Fire1 down", "frames 2", "button Fire1 up");
+		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("You hit Bravo")));
+		Assert.Contains("you were hit by Alpha in chasis", bravo.Finish());
 		server.Stop();
 	}
 

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -27,7 +28,7 @@ public class MatchTests
 		}
 	}
 
-	private static GameObject Avatar(string name)
+	public static GameObject Avatar(string name)
 	{
 		foreach (GameObject g in Engine.SceneObjects()) if (g.name == name + "(Clone)" && g.tag == "enemy") return g;
 		return null;
@@ -76,21 +77,44 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void BombHitsTheOtherPlayersAirplane()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		OtherPlayer bravo = new OtherPlayer(port, "b@example.com", "Bravo", "seconds 12", "show");
+		WaitInRoom(server, "Bravo");
+		Play alpha = Join(port, "a@example.com", "Alpha");
+		Assert.True(Net.Until(alpha, () => Avatar("preSopwithCamel") != null));
+		Transform other = Avatar("preSopwithCamel").transform;
+		alpha.TakeOff();
+		Rigidbody body = Play.Find("airplane").rigidbody;
+		body.position = other.position + new Vector3(0, 40, 0);
+		body.velocity = Vector3.zero;
+		alpha.Do("press Bomb");
+		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("Bravo was brought down by Alpha")));
+		Assert.Contains("you were hit by Alpha", bravo.Finish());
+		server.Stop();
+	}
+
+	[Fact]
 	public void BombedHangarIsDestroyedForBothAndLandingRepairs()
 	{
 		int port;
 		Server server = Net.Start(out port);
-		OtherPlayer bravo = new OtherPlayer(port, "b@example.com", "Bravo", "seconds 8", "show");
+		OtherPlayer bravo = new OtherPlayer(port, "b@example.com", "Bravo", "seconds 12", "show");
 		WaitInRoom(server, "Bravo");
 		Play alpha = Join(port, "a@example.com", "Alpha");
+		alpha.TakeOff();
 		HangarCollider hangar = Play.Find<HangarCollider>("hf0");
-		hangar.gotBombed("" + SmartFoxManager.Connection.MySelf.Id);
+		Rigidbody body = Play.Find("airplane").rigidbody;
+		body.position = hangar.transform.position + new Vector3(0, 40, 0);
+		body.velocity = Vector3.zero;
+		alpha.Do("press Bomb");
 		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("Hangar bombed by Alpha")));
 		Assert.Equal("0", SmartFoxManager.room.GetVariable("hf0").GetStringValue());
 		Assert.True(hangar.destroyed);
 
 		MovingCharacter plane = Play.Player.movingCharacter;
-		Rigidbody body = Play.Find("airplane").rigidbody;
 		body.position = BaseScene.EnemyRunway + new Vector3(0, 80, 0);
 		alpha.Do("frames 5");
 		Play.Find<SetScreen>("Main Camera").gotHit(1f);
@@ -103,7 +127,8 @@ public class MatchTests
 		Assert.Contains("Airplane repaired", alpha.Screen());
 		string seen = bravo.Finish();
 		Assert.Contains("hangar hf0 was bombed", seen);
-		Assert.Contains("Hangar bombed by Alpha", seen);
+		Assert.Single(Regex.Matches(seen.Substring(seen.LastIndexOf("-- screen")), "Hangar bombed by Alpha"));
+		Assert.Single(Regex.Matches(alpha.Screen(), "Hangar bombed by Alpha"));
 		server.Stop();
 	}
 
@@ -166,11 +191,13 @@ public class MatchTests
 		int port;
 		Server server = Net.Start(out port);
 		Play alpha = Join(port, "a@example.com", "Alpha");
-		server.Command("roomvar zepBegins int 0");
+		server.Command("roomvar zepBegins int 0 zepFan1 double 1.5 zepFan2 double 3 zepLife double 20");
 		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("Protect the zeppelin!")));
 		ZeppelinMultiplayerMove zeppelin = Play.Find<ZeppelinMultiplayerMove>("zeppelin");
 		Assert.True(zeppelin.gameObject.active);
 		Assert.Equal(20f, zeppelin.hitsLeft);
+		Assert.Equal(0.5f, zeppelin.rotorSmokes[0].fan.localScale.x, 3);
+		Assert.Equal(1f, zeppelin.rotorSmokes[1].fan.localScale.x, 3);
 		server.Command("roomvar zepLife double 5");
 		Assert.True(Net.Until(alpha, () => zeppelin.hitsLeft == 5f));
 		Assert.Equal(0.25f, zeppelin.healthBar.localScale.x, 3);
@@ -192,12 +219,17 @@ public class MatchTests
 		int port;
 		Server server = Net.Start(out port);
 		Play alpha = Join(port, "a@example.com", "Alpha");
+		server.Command("roomvar zepBegins int 0 zepFan1 double 3 zepFan2 double 3 zepLife double 20");
+		Assert.True(Net.Until(alpha, () => SmartFoxManager.zepBegins == 0));
 		server.Command("ext game game=s:a");
 		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("| You win!")));
 		alpha.Do("click Play again", "frames 2");
 		Assert.Contains("button Continue: Select", alpha.Screen());
 		alpha.Do("press Continue");
 		Assert.True(Net.Until(alpha, () => SmartFoxManager.room != null && SmartFoxManager.room.Name == "Game2" && GameObject.Find("Multiplayer") != null));
+		alpha.Do("frames 5");
+		Assert.Equal(GameTypeEnum.BombHangar, SmartFoxManager.gameType);
+		Assert.True(Play.Player.movingCharacter is MovingCharacterAirplane);
 		server.Stop();
 	}
 }
