@@ -61,7 +61,7 @@ public class ExitMenu : MonoBehaviour {
 		enabled = true;
 	}
 
-	private SetScreen Screen {
+	private SetScreen screenManager {
 		get { return (SetScreen)GameObject.Find("Main Camera").GetComponent(typeof(SetScreen)); }
 	}
 
@@ -73,11 +73,11 @@ public class ExitMenu : MonoBehaviour {
 		} else if (choice == "Retry" || choice == LanguageScript.getLanguage("Retry") || choice == LanguageScript.getLanguage("Airplane")) {
 			missionManager.Retry();
 		} else if (choice == LanguageScript.getLanguage("Jump")) {
-			Screen.InitParachuter();
+			screenManager.InitParachuter();
 		} else if (choice == LanguageScript.getLanguage("Walk")) {
-			Screen.InitFPS();
+			screenManager.InitFPS();
 		} else if (choice == LanguageScript.getLanguage("Tank")) {
-			Screen.InitTank();
+			screenManager.InitTank();
 		} else if (choice == "Missions") {
 			missionManager.LoadList();
 		} else if (choice == "Replay") {

@@ -46,15 +46,6 @@ public partial class Server
 				if (hangar == null || !me.Room.Vars.ContainsKey(hangar) || (string)me.Room.Vars[hangar] != "1") break;
 				SetRoomVars(me.Room, hangar, "0");
 				me.Room.SendAll(Ext("eo", Typed.Params("id", who)), null);
-				Reward(me.Room.Players.FirstOrDefault(p => p.Id == who), 60, 200);
-				break;
-			case "e":
-			case "pe":
-			case "te":
-				Player by = me.Room.Players.FirstOrDefault(p => p.Id == Typed.Int(data, "n"));
-				if (by != null) SetUserVars(by, "kills", (int)by.Vars["kills"] + 1);
-				Reward(by, 40, 100);
-				me.Room.SendAll(Ext(cmd, data), me);
 				break;
 			default:
 				me.Room.SendAll(Ext(cmd, data), me);
@@ -88,20 +79,6 @@ public partial class Server
 			}
 		}
 		SendPlanes(me, "buyCharacteristic");
-	}
-
-	// Points for a deed: experience towards the next rank, and savings.
-	private void Reward(Player p, int points, int money)
-	{
-		if (p == null) return;
-		int current = (int)p.Vars["currentPoints"] + points, required = (int)p.Vars["requiredPoints"], rank = (int)p.Vars["rankid"];
-		if (current >= required)
-		{
-			current -= required;
-			rank = Math.Min(32, rank + 1);
-			required += 100;
-		}
-		SetUserVars(p, "currentPoints", current, "points", (int)p.Vars["points"] + points, "requiredPoints", required, "rankid", rank, "savings", p.Savings + money);
 	}
 
 	// The console: roomvar NAME TYPE VALUE [NAME TYPE VALUE ...] | uservar PLAYER NAME TYPE VALUE | ext CMD [KEY=TYPE:VALUE ...]

@@ -12,11 +12,8 @@ namespace Sfs2X.Entities.Data
 		void PutInt(string key, int v);
 		void PutLong(string key, long v);
 		void PutFloat(string key, float v);
-		void PutDouble(string key, double v);
 		void PutBool(string key, bool v);
 		void PutUtfString(string key, string v);
-		void PutSFSObject(string key, ISFSObject v);
-		void PutSFSArray(string key, ISFSArray v);
 		int GetInt(string key);
 		long GetLong(string key);
 		float GetFloat(string key);
@@ -26,7 +23,6 @@ namespace Sfs2X.Entities.Data
 		ISFSObject GetSFSObject(string key);
 		ISFSArray GetSFSArray(string key);
 		bool ContainsKey(string key);
-		string[] GetKeys();
 	}
 
 	public interface ISFSArray
@@ -34,8 +30,6 @@ namespace Sfs2X.Entities.Data
 		int Size();
 		ISFSObject GetSFSObject(int index);
 		int GetInt(int index);
-		void AddSFSObject(ISFSObject v);
-		void AddInt(int v);
 	}
 
 	// One typed value: its SFS type letter and the value.
@@ -76,16 +70,12 @@ namespace Sfs2X.Entities.Data
 	public class SFSObject : ISFSObject
 	{
 		private readonly Dictionary<string, object> data = new Dictionary<string, object>();
-		public static SFSObject NewInstance() { return new SFSObject(); }
 
 		public void PutInt(string key, int v) { data[key] = v; }
 		public void PutLong(string key, long v) { data[key] = v; }
 		public void PutFloat(string key, float v) { data[key] = v; }
-		public void PutDouble(string key, double v) { data[key] = v; }
 		public void PutBool(string key, bool v) { data[key] = v; }
 		public void PutUtfString(string key, string v) { data[key] = v; }
-		public void PutSFSObject(string key, ISFSObject v) { data[key] = v; }
-		public void PutSFSArray(string key, ISFSArray v) { data[key] = v; }
 		private object Get(string key) { object v; return data.TryGetValue(key, out v) ? v : null; }
 		public int GetInt(string key) { object v = Get(key); return v == null ? 0 : Convert.ToInt32(v, CultureInfo.InvariantCulture); }
 		public long GetLong(string key) { object v = Get(key); return v == null ? 0L : Convert.ToInt64(v, CultureInfo.InvariantCulture); }
@@ -96,7 +86,6 @@ namespace Sfs2X.Entities.Data
 		public ISFSObject GetSFSObject(string key) { return (ISFSObject)Get(key); }
 		public ISFSArray GetSFSArray(string key) { return (ISFSArray)Get(key); }
 		public bool ContainsKey(string key) { return data.ContainsKey(key); }
-		public string[] GetKeys() { return new List<string>(data.Keys).ToArray(); }
 
 		public JsonObject ToJson()
 		{
@@ -116,12 +105,9 @@ namespace Sfs2X.Entities.Data
 	public class SFSArray : ISFSArray
 	{
 		private readonly List<object> items = new List<object>();
-		public static SFSArray NewInstance() { return new SFSArray(); }
 		public int Size() { return items.Count; }
 		public ISFSObject GetSFSObject(int index) { return (ISFSObject)items[index]; }
 		public int GetInt(int index) { return Convert.ToInt32(items[index], CultureInfo.InvariantCulture); }
-		public void AddSFSObject(ISFSObject v) { items.Add(v); }
-		public void AddInt(int v) { items.Add(v); }
 		public JsonArray ToJson()
 		{
 			JsonArray a = new JsonArray();
@@ -145,7 +131,6 @@ namespace Sfs2X.Entities.Variables
 	{
 		string Name { get; }
 		object Value { get; }
-		bool IsNull();
 		int GetIntValue();
 		double GetDoubleValue();
 		bool GetBoolValue();
@@ -161,7 +146,6 @@ namespace Sfs2X.Entities.Variables
 		public SFSUserVariable(string name, object val) { this.name = name; this.val = val; }
 		public string Name { get { return name; } }
 		public object Value { get { return val; } }
-		public bool IsNull() { return val == null; }
 		public int GetIntValue() { return (int)val; }
 		public double GetDoubleValue() { return Convert.ToDouble(val, CultureInfo.InvariantCulture); }
 		public bool GetBoolValue() { return (bool)val; }
@@ -194,7 +178,6 @@ namespace Sfs2X.Entities
 		internal readonly Dictionary<string, UserVariable> variables = new Dictionary<string, UserVariable>();
 		public int Id { get; internal set; }
 		public string Name { get; internal set; }
-		public bool IsItMe { get; internal set; }
 		public UserVariable GetVariable(string name) { UserVariable v; return variables.TryGetValue(name, out v) ? v : null; }
 		public bool ContainsVariable(string name) { return variables.ContainsKey(name); }
 		public List<UserVariable> GetVariables() { return new List<UserVariable>(variables.Values); }

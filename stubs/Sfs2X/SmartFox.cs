@@ -38,7 +38,6 @@ namespace Sfs2X
 		public bool UdpInited { get; private set; }
 		public User MySelf { get; private set; }
 		public SFSUserManager UserManager { get { return userManager; } }
-		public Room LastJoinedRoom { get; private set; }
 
 		public void AddEventListener(string type, EventListenerDelegate listener)
 		{
@@ -113,7 +112,6 @@ namespace Sfs2X
 			int id = (int)o["id"];
 			User u = userManager.GetUserById(id) ?? new User();
 			ReadUser(o, u);
-			u.IsItMe = MySelf != null && MySelf.Id == id;
 			userManager.users[id] = u;
 			return u;
 		}
@@ -173,7 +171,6 @@ namespace Sfs2X
 						if ((bool)m["ok"])
 						{
 							MySelf = UserFrom(m["user"].AsObject());
-							MySelf.IsItMe = true;
 							type = SFSEvent.LOGIN;
 							p["user"] = MySelf;
 							p["data"] = SFSObject.FromJson(m["data"] as JsonObject);
@@ -186,9 +183,8 @@ namespace Sfs2X
 						}
 						break;
 					case "join":
-						LastJoinedRoom = RoomFrom(m["room"].AsObject());
 						type = SFSEvent.ROOM_JOIN;
-						p["room"] = LastJoinedRoom;
+						p["room"] = RoomFrom(m["room"].AsObject());
 						break;
 					case "uenter":
 						{

@@ -42,7 +42,6 @@ namespace UnityEngine
 		public static Dictionary<string, object> All { get { return new Dictionary<string, object>(Values); } }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void SetInt(string key, int v) { Values[key] = v; }
 		public static void SetFloat(string key, float v) { Values[key] = v; }
 		public static void SetString(string key, string v) { Values[key] = v; }
@@ -160,7 +159,6 @@ namespace UnityEngine
 			loaded[assetName] = o;
 			return o;
 		}
-		public void Unload(bool all) { loaded.Clear(); }
 	}
 
 	public static class Caching

@@ -82,7 +82,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1f;
 	}
 
 	public class GUIText : Behaviour
@@ -106,7 +105,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public float minEmission = 50f, maxEmission = 50f;
 		public void ClearParticles() { }
-		public void Emit() { }
 	}
 
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
@@ -124,7 +122,7 @@ namespace UnityEngine
 		private static readonly List<AudioSource> playing = new List<AudioSource>();
 		public AudioClip clip;
 		public bool loop, mute;
-		public float volume = 1f, pitch = 1f;
+		public float pitch = 1f;
 		private float endsAt;
 		private bool isOn;
 
@@ -136,7 +134,6 @@ namespace UnityEngine
 			if (!playing.Contains(this)) playing.Add(this);
 		}
 		public void Stop() { isOn = false; playing.Remove(this); }
-		public void PlayOneShot(AudioClip c) { }
 
 		// A sound that does not loop stops when its clip has played.
 		internal static void Tick()

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		private class Invocation { public MonoBehaviour target; public string method; public float at, repeat; }
+		private class Invocation { public MonoBehaviour target; public string method; public float at; }
 
 		private static readonly List<GameObject> objects = new List<GameObject>();
 		private static readonly List<GameObject> pending = new List<GameObject>();
@@ -18,6 +18,7 @@ namespace UnityEngine
 		private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		private static int loading;
 		private static readonly Stopwatch clock = Stopwatch.StartNew();
+		private static double idle;
 		internal static bool BuildingAsset;
 
 		public static bool Realtime;
@@ -80,17 +81,13 @@ namespace UnityEngine
 		{
 			doomed.Add(new KeyValuePair<Object, float>(o, at));
 		}
-		internal static void AddInvoke(MonoBehaviour m, string method, float delay, float repeat)
+		internal static void AddInvoke(MonoBehaviour m, string method, float delay)
 		{
-			invokes.Add(new Invocation { target = m, method = method, at = Time.time + delay, repeat = repeat });
+			invokes.Add(new Invocation { target = m, method = method, at = Time.time + delay });
 		}
 		internal static void CancelInvoke(MonoBehaviour m, string method)
 		{
 			invokes.RemoveAll(i => i.target == (object)m && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour m, string method)
-		{
-			return invokes.Exists(i => i.target == (object)m && i.method == method);
 		}
 
 		internal static void Report(Exception e, Object where, string method)
@@ -129,7 +126,9 @@ namespace UnityEngine
 			Time.time += Time.deltaTime;
 			if (Realtime)
 			{
-				double wait = Time.time * 1000.0 - clock.Elapsed.TotalMilliseconds;
+				double wait = Time.time * 1000.0 + idle - clock.Elapsed.TotalMilliseconds;
+				// While the host waits for a command the game's time stands still: no frames run to catch up.
+				if (wait < -Time.deltaTime * 1000.0) { idle -= wait; wait = 0; }
 				if (wait > 0) System.Threading.Thread.Sleep((int)wait);
 			}
 			StartPhase();
@@ -140,7 +139,7 @@ namespace UnityEngine
 			foreach (Invocation i in invokes.ToArray())
 			{
 				if (i.at > Time.time || !invokes.Contains(i)) continue;
-				if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
+				invokes.Remove(i);
 				if (i.target) i.target.Call(i.method);
 			}
 			foreach (MonoBehaviour m in Behaviours()) if (m.coroutines.Count > 0) m.RunCoroutines();
@@ -179,6 +178,7 @@ namespace UnityEngine
 			Time.time = 0f;
 			Time.frameCount = 0;
 			clock.Restart();
+			idle = 0;
 			Input.Reset();
 			GUI.Reset();
 			Physics.Reset();
@@ -193,7 +193,6 @@ namespace UnityEngine
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
 		public static int frameCount;
-		public static float realtimeSinceStartup { get { return time; } }
 	}
 
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, IPhonePlayer, Android }
@@ -220,7 +219,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
 	}

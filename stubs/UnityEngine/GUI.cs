@@ -10,8 +10,6 @@ namespace UnityEngine
 	public class GUIStyle
 	{
 		public Font font;
-		public int fontSize;
-		public FontStyle fontStyle;
 	}
 
 	public class GUISkin : Object

@@ -23,10 +23,8 @@ namespace UnityEngine
 	public static class Input
 	{
 		private static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
-		private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		private static readonly List<Touch> touchList = new List<Touch>();
 		public static Vector3 acceleration = new Vector3(0, 0, -1);
-		public static Vector3 mousePosition;
 
 		// Host side: press or release a button or key (by name), set an axis, put a finger down.
 		public static void SetButton(string name, bool pressed)
@@ -34,7 +32,6 @@ namespace UnityEngine
 			if (pressed) { if (held.Add(name)) down.Add(name); }
 			else if (held.Remove(name)) up.Add(name);
 		}
-		public static void SetAxis(string name, float v) { axes[name] = v; }
 		public static void SetTouch(int finger, Vector2 pos, TouchPhase phase)
 		{
 			int i = touchList.FindIndex(t => t.fingerId == finger);
@@ -55,22 +52,18 @@ namespace UnityEngine
 				touchList[i] = t;
 			}
 		}
-		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); touchList.Clear(); acceleration = new Vector3(0, 0, -1); }
+		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); touchList.Clear(); acceleration = new Vector3(0, 0, -1); }
 
 		public static Touch[] touches { get { return touchList.ToArray(); } }
-		public static int touchCount { get { return touchList.Count; } }
-		public static Touch GetTouch(int i) { return touchList[i]; }
 		public static bool GetButton(string name) { return held.Contains(name); }
 		public static bool GetButtonDown(string name) { return down.Contains(name); }
-		public static bool GetButtonUp(string name) { return up.Contains(name); }
 		public static bool GetKey(KeyCode k) { return held.Contains(k.ToString()); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k.ToString()); }
 		public static bool GetKeyUp(KeyCode k) { return up.Contains(k.ToString()); }
 		public static bool GetKey(string k) { return held.Contains(k); }
 		public static bool GetKeyDown(string k) { return down.Contains(k); }
 		public static bool GetMouseButton(int b) { return held.Contains("Mouse" + b); }
-		public static bool GetMouseButtonDown(int b) { return down.Contains("Mouse" + b); }
-		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
+		public static float GetAxis(string name) { return 0f; }
 	}
 
 	public static class iPhoneInput
@@ -93,6 +86,5 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string processorType { get { return "stand-in " + System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture; } }
-		public static string deviceUniqueIdentifier { get { return iPhoneSettings.uniqueIdentifier; } }
 	}
 }

@@ -106,8 +106,6 @@ namespace UnityEngine
 			object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
 			return StartCoroutine((IEnumerator)m.Invoke(this, args));
 		}
-		public void StopCoroutine(string method) { coroutines.Clear(); }
-		public void StopAllCoroutines() { coroutines.Clear(); }
 		internal override void OnStopped() { coroutines.Clear(); }
 
 		internal void RunCoroutines()
@@ -123,12 +121,8 @@ namespace UnityEngine
 			}
 		}
 
-		public void Invoke(string method, float time) { Engine.AddInvoke(this, method, time, -1f); }
-		public void InvokeRepeating(string method, float time, float repeatRate) { Engine.AddInvoke(this, method, time, repeatRate); }
+		public void Invoke(string method, float time) { Engine.AddInvoke(this, method, time); }
 		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
 		public void CancelInvoke(string method) { Engine.CancelInvoke(this, method); }
-		public bool IsInvoking(string method) { return Engine.IsInvoking(this, method); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

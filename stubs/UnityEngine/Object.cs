@@ -36,7 +36,6 @@ namespace UnityEngine
 		}
 		public static void DestroyImmediate(Object o) { if (o) o.DestroyNow(); }
 		internal virtual void DestroyNow() { destroyed = true; }
-		public static void DontDestroyOnLoad(Object o) { }
 
 		public static Object Instantiate(Object original) { return Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
@@ -131,7 +130,6 @@ namespace UnityEngine
 			if (activeSelf != state) { activeSelf = state; changed.Add(this); }
 			foreach (Transform child in transform.children) child.gameObject.Collect(state, changed);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type t)
@@ -202,11 +200,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
-		public void BroadcastMessage(string method, object value, SendMessageOptions options)
-		{
-			SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in transform.children.ToArray()) child.gameObject.BroadcastMessage(method, value, options);
-		}
 
 		public static GameObject Find(string name)
 		{
@@ -223,16 +216,6 @@ namespace UnityEngine
 			}
 			foreach (GameObject g in Engine.Objects()) if (g.active && g.name == name) return g;
 			return null;
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject g in Engine.Objects()) if (g.active && g.tag == tag) return g;
-			return null;
-		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.Objects().FindAll(g => g.active && g.tag == tag).ToArray();
 		}
 
 		internal GameObject CloneTree(Transform parent, Dictionary<Object, Object> map)
@@ -283,7 +266,6 @@ namespace UnityEngine
 		public override string name { get { return owner.name; } set { owner.name = value; } }
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		public bool active { get { return owner.active; } set { owner.active = value; } }
-		public bool CompareTag(string t) { return owner.tag == t; }
 
 		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 		public Collider collider { get { return owner.collider; } }

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 		private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "", "", "", "terrain cast", "", "myself", "enemy" };
 		public static int NameToLayer(string name) { return Array.IndexOf(names, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 	}
 
 	public struct RaycastHit
@@ -99,7 +98,6 @@ namespace UnityEngine
 		}
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 		public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-		public void WakeUp() { }
 
 		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
 		{

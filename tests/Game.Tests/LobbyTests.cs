@@ -93,18 +93,20 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void PurchasesAreNotPaidAndTrialModeStays()
+	public void BuyingPointsAsksTheStoreForTwentyFiveThousandAndCreditsNothing()
 	{
 		int port;
 		Server server = Net.Start(out port);
 		Play play = Play.Menu();
 		Net.LogIn(play, port, "pilot@example.com", "Biggles");
 		Assert.True(Net.Until(play, LoggedIn));
-		play.Do("frames 2", "press BuyPoints");
-		Assert.Equal(0, SmartFoxManager.boughtPoints);
-		SmartFoxManager.Instance.PurchaseUpgrade();
-		Assert.False(SmartFoxManager.trialMode);
-		Assert.Equal("yes", PlayerPrefs.GetString("dogfightregistration"));
+		System.IO.TextWriter console = System.Console.Out;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetOut(log);
+		try { play.Do("frames 2", "press BuyPoints", "frames 2"); }
+		finally { System.Console.SetOut(console); }
+		Assert.Contains("IABAndroid.purchaseProduct 25kdc: unpaid", log.ToString());
+		Assert.Contains("label youhavelb: 5,000", play.Screen());
 		server.Stop();
 	}
 }

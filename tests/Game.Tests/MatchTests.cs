@@ -201,8 +201,7 @@ public class MatchTests
 		server.Command("roomvar zepLife double 5");
 		Assert.True(Net.Until(alpha, () => zeppelin.hitsLeft == 5f));
 		Assert.Equal(0.25f, zeppelin.healthBar.localScale.x, 3);
-		server.Command("roomvar carrier0 double 0.5");
-		server.Command("roomvar carrierBegins int 0");
+		server.Command("roomvar carrier0 double 0.5 carrier1 double 0 carrierBegins int 0");
 		Assert.True(Net.Until(alpha, () => Play.Find("USSTarawaGameLeft").active));
 		CarrierMultiplayerMove carrier = Play.Find<CarrierMultiplayerMove>("USSTarawaGameLeft");
 		Assert.True(Net.Until(alpha, () => carrier.PercentageBar == 0.5));

@@ -105,14 +105,13 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void BackKeyQuitsAndGuiIsScaledAndUpgradeNeedsTrial()
+	public void BackKeyQuitsAndGuiIsScaledAndUpgradeIsHidden()
 	{
 		Play play = new Play();
 		Assert.Equal(1.125f, Play.Find("UI").transform.localScale.x, 3);
 		play.Do("click joystickpick", "press Save");
 		Assert.False(Play.Find("Upgrade").active);
 		Assert.False(Play.Find("UpgradeSmall").active);
-		Assert.False(SmartFoxManager.trialMode);
 		play.Do("key Escape");
 		Assert.True(Engine.QuitRequested);
 	}

@@ -198,9 +198,11 @@ public class MissionTests
 		float health = player.hitNumber;
 		play.Do("seconds 45");
 		Assert.True(player.hitNumber < health);
-		TankCollider tank = Play.Find<TankCollider>("enemyTank0");
-		tank.gotBombed(null);
-		Assert.True(tank.destroyed);
+		// Bombed, the tanks stop shooting.
+		foreach (string tank in new string[] { "enemyTank0", "enemyTank1" }) Play.Find<TankCollider>(tank).gotBombed(null);
+		health = player.hitNumber;
+		play.Do("seconds 60");
+		Assert.Equal(health, player.hitNumber);
 		for (int i = 0; i < 30 && m.myHangars.Count == 3; i++) play.Do("seconds 5");
 		Assert.True(m.myHangars.Count < 3);
 		BombAll(m.myHangars);
