@@ -40,7 +40,7 @@ public partial class Server
 				if (target != null) target.Send(Ext("ef", data));
 				break;
 			case "eo":
-				// A hangar bombed: the room variable says so, everybody hears who did it.
+				// A hangar bombed: the room variable says so and everybody hears who did it, once.
 				string hangar = Typed.Text(data, "n");
 				int who = Typed.Int(data, "who");
 				if (hangar == null || !me.Room.Vars.ContainsKey(hangar) || (string)me.Room.Vars[hangar] != "1") break;
@@ -93,14 +93,16 @@ public partial class Server
 			{
 				case "roomvar":
 					if (room == null || w.Length < 4 || (w.Length - 1) % 3 != 0) return "no room or usage: roomvar NAME TYPE VALUE [NAME TYPE VALUE ...]";
-					object[] vars = new object[(w.Length - 1) / 3 * 2];
-					for (int i = 0; i < vars.Length; i += 2)
+					List<object> vars = new List<object>();
+					List<string> shown = new List<string>();
+					for (int i = 1; i + 2 < w.Length; i += 3)
 					{
-						vars[i] = w[1 + i / 2 * 3];
-						vars[i + 1] = Typed.Parse(w[2 + i / 2 * 3], w[3 + i / 2 * 3]);
+						vars.Add(w[i]);
+						vars.Add(Typed.Parse(w[i + 1], w[i + 2]));
+						shown.Add(w[i] + " = " + vars[vars.Count - 1]);
 					}
-					SetRoomVars(room, vars);
-					return "room " + room.Name + ": " + string.Join(", ", w.Skip(1).Where((_, i) => i % 3 == 0).Select(n => n + " = " + room.Vars[n]));
+					SetRoomVars(room, vars.ToArray());
+					return "room " + room.Name + ": " + string.Join(", ", shown);
 				case "uservar":
 					Player p = players.FirstOrDefault(o => o.Id.ToString() == w[1] || o.Name == w[1]);
 					if (p == null || w.Length < 5) return "no player or usage: uservar PLAYER NAME TYPE VALUE";

@@ -208,7 +208,7 @@ public partial class Server
 		for (int i = 0; i + 1 < keyValues.Length; i += 2)
 		{
 			string name = (string)keyValues[i];
-			if (keyValues[i + 1] == null) room.Vars.Remove(name); else room.Vars[name] = keyValues[i + 1];
+			room.Vars[name] = keyValues[i + 1];
 			vars[name] = Typed.Of(keyValues[i + 1]);
 		}
 		room.SendAll(new JsonObject { ["t"] = "rvars", ["room"] = room.Id, ["vars"] = vars }, null);

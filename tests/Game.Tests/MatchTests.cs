@@ -85,12 +85,7 @@ public class MatchTests
 		WaitInRoom(server, "Bravo");
 		Play alpha = Join(port, "a@example.com", "Alpha");
 		Assert.True(Net.Until(alpha, () => Avatar("preSopwithCamel") != null));
-		Transform other = Avatar("preSopwithCamel").transform;
-		alpha.TakeOff();
-		Rigidbody body = Play.Find("airplane").rigidbody;
-		body.position = other.position + new Vector3(0, 40, 0);
-		body.velocity = Vector3.zero;
-		alpha.Do("press Bomb");
+		alpha.BombOver(Avatar("preSopwithCamel").transform.position);
 		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("Bravo was brought down by Alpha")));
 		Assert.Contains("you were hit by Alpha", bravo.Finish());
 		server.Stop();
@@ -104,17 +99,14 @@ public class MatchTests
 		OtherPlayer bravo = new OtherPlayer(port, "b@example.com", "Bravo", "seconds 12", "show");
 		WaitInRoom(server, "Bravo");
 		Play alpha = Join(port, "a@example.com", "Alpha");
-		alpha.TakeOff();
 		HangarCollider hangar = Play.Find<HangarCollider>("hf0");
-		Rigidbody body = Play.Find("airplane").rigidbody;
-		body.position = hangar.transform.position + new Vector3(0, 40, 0);
-		body.velocity = Vector3.zero;
-		alpha.Do("press Bomb");
+		alpha.BombOver(hangar.transform.position);
 		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("Hangar bombed by Alpha")));
 		Assert.Equal("0", SmartFoxManager.room.GetVariable("hf0").GetStringValue());
 		Assert.True(hangar.destroyed);
 
 		MovingCharacter plane = Play.Player.movingCharacter;
+		Rigidbody body = Play.Find("airplane").rigidbody;
 		body.position = BaseScene.EnemyRunway + new Vector3(0, 80, 0);
 		alpha.Do("frames 5");
 		Play.Find<SetScreen>("Main Camera").gotHit(1f);

@@ -53,6 +53,16 @@ public class Play
 		for (int i = 0; i < 1000 && (Player.isAirplaneGrounded() || Player.movingCharacter.height < 5f); i++) Do("frames 10");
 	}
 
+	// Airborne, then still forty metres over the point, a bomb dropped.
+	public void BombOver(Vector3 at)
+	{
+		TakeOff();
+		Rigidbody body = Find("airplane").rigidbody;
+		body.position = at + new Vector3(0, 40, 0);
+		body.velocity = Vector3.zero;
+		Do("press Bomb");
+	}
+
 	// A scene object by name, shown or not.
 	public static GameObject Find(string name)
 	{
