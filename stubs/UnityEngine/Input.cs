@@ -26,7 +26,7 @@ namespace UnityEngine
 		private static readonly List<Touch> touchList = new List<Touch>();
 		public static Vector3 acceleration = new Vector3(0, 0, -1);
 
-		// Host side: press or release a button or key (by name), set an axis, put a finger down.
+		// Host side: press or release a button or key (by name), put a finger down. The host has no axes.
 		public static void SetButton(string name, bool pressed)
 		{
 			if (pressed) { if (held.Add(name)) down.Add(name); }
