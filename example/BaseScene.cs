@@ -32,11 +32,12 @@ public static class BaseScene {
 		return j;
 	}
 
-	// An airport: its runway on the ground layer and three hangars named as the game room's
-	// variables name them (prefix "hf" for team a, "he" for team b).
+	// An airport: its runway on the ground layer (wheels and rays meet it, its edge stops nothing)
+	// and three hangars named as the game room's variables name them (prefix "hf" for team a, "he" for team b).
 	public static GameObject Airport (string name, GameObject parent, Vector3 runway, string runwayName, string hangars) {
 		GameObject airport = Build.Obj(name, parent, runway);
 		GameObject strip = Box(runwayName, parent, runway + new Vector3(0, 0.05f, 0), new Vector3(40, 0.1f, 800));
+		strip.collider.isTrigger = true;
 		strip.layer = Ground;
 		for (int i = 0; i < 3; i++) {
 			GameObject hangar = Box(hangars + i, airport, runway + new Vector3(60, 5, -200 + i * 100), new Vector3(30, 10, 40));

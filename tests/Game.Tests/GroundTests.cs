@@ -165,8 +165,11 @@ public class GroundTests
 		Play.Find<SetScreen>("Main Camera").InitTank();
 		alpha.Do("seconds 1");
 		Rigidbody body = Play.Find("airplane").rigidbody;
-		body.position = BaseScene.FriendRunway + new Vector3(0, 1.5f, 100);
+		// Driven slowly from the grass beside the runway over its edge: on the runway it is stopped enough.
+		body.position = BaseScene.FriendRunway + new Vector3(23.5f, 0.5f, -100);
+		body.rotation = Quaternion.identity;
 		body.velocity = Vector3.zero;
+		alpha.Do("touch 80 90 Began");
 		Assert.True(Net.Until(alpha, () => Play.Player.movingCharacter is MovingCharacterAirplane));
 		server.Stop();
 	}
