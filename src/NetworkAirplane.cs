@@ -47,7 +47,7 @@ public class NetworkAirplane : MonoBehaviour {
 	
 	private string showAlert;
 	
-	private long lastPackageTime;
+	private Dictionary<int, long> lastPackageTime = new Dictionary<int, long>();
 	
 	public CarrierMultiplayerMove[] carriers;
 	private bool restarting = false;
@@ -418,6 +418,7 @@ public class NetworkAirplane : MonoBehaviour {
 			parameters.PutFloat("r",speed);
 			
 			parameters.PutLong("t", Convert.ToInt64(Environment.TickCount));
+			parameters.PutInt("c",carrierParented);
 			
 			try {
 				ExtensionRequest request = new ExtensionRequest("mt",parameters,SmartFoxManager.room,true);
@@ -461,6 +462,7 @@ public class NetworkAirplane : MonoBehaviour {
 			parameters.PutFloat("vz",velocity.z);
 			
 			parameters.PutLong("t", Convert.ToInt64(Environment.TickCount));
+			parameters.PutInt("c",carrierParented);
 			
 			try {
 				ExtensionRequest request = new ExtensionRequest("mp",parameters,SmartFoxManager.room,true);
@@ -509,6 +511,7 @@ public class NetworkAirplane : MonoBehaviour {
 			parameters.PutFloat("vz",velocity.z);
 			
 			parameters.PutLong("t", Convert.ToInt64(Environment.TickCount));
+			parameters.PutInt("c",carrierParented);
 			
 			try {
 				ExtensionRequest request = new ExtensionRequest("mf",parameters,SmartFoxManager.room,true);
@@ -819,9 +822,9 @@ public class NetworkAirplane : MonoBehaviour {
 			SmartFoxManager.Log("id is:" + id);
 			
 			User user = smartFox.UserManager.GetUserById(int.Parse(id));
-			if (!SmartFoxManager.allVsAll) {
+			if (user != null && !SmartFoxManager.allVsAll) {
 				ChatWindow.Instance().AddSystemMessage(LanguageScript.getLanguage("BroughtDownBy") + user.Name);
-			} else {
+			} else if (user != null) {
 				ChatWindow.Instance().AddSystemMessage(LanguageScript.getLanguage("BroughtDownBy") + user.Name + " (" + user.GetVariable("kills").Value + " kills)");
 			}
 		} else {
@@ -840,7 +843,7 @@ public class NetworkAirplane : MonoBehaviour {
 			SmartFoxManager.Log("id is:" + id);
 			
 			User user = smartFox.UserManager.GetUserById(int.Parse(id));
-			ChatWindow.Instance().AddSystemMessage(LanguageScript.getLanguage("DestroyedBy") + user.Name);
+			if (user != null) ChatWindow.Instance().AddSystemMessage(LanguageScript.getLanguage("DestroyedBy") + user.Name);
 		} else {
 			parameters.PutInt("n",-1);
 		}
@@ -857,9 +860,9 @@ public class NetworkAirplane : MonoBehaviour {
 			SmartFoxManager.Log("id is:" + id);
 			
 			User user = smartFox.UserManager.GetUserById(int.Parse(id));
-			if (!SmartFoxManager.allVsAll) {
+			if (user != null && !SmartFoxManager.allVsAll) {
 				ChatWindow.Instance().AddSystemMessage(LanguageScript.getLanguage("BroughtDownBy") + user.Name);
-			} else {
+			} else if (user != null) {
 				ChatWindow.Instance().AddSystemMessage(LanguageScript.getLanguage("BroughtDownBy") + user.Name + " (" + user.GetVariable("kills").Value + " kills)");
 			}
 		} else {
@@ -929,8 +932,8 @@ public class NetworkAirplane : MonoBehaviour {
 		if (cmd == "m") {
 			long timestamp = data.GetLong("t");
 			
-			if (timestamp > lastPackageTime) {
-				lastPackageTime = timestamp;
+			if (timestamp > lastPackageTime.GetValueOrDefault(data.GetInt("id"))) {
+				lastPackageTime[data.GetInt("id")] = timestamp;
 				
 				Vector3 pos = new Vector3(data.GetFloat( "x"),data.GetFloat( "y"),data.GetFloat( "z"));
 				Quaternion rot = new Quaternion(data.GetFloat( "rx"),data.GetFloat( "ry"),data.GetFloat( "rz"),data.GetFloat( "rw"));
@@ -1021,8 +1024,8 @@ public class NetworkAirplane : MonoBehaviour {
 		} else if (cmd == "ml") {
 			long timestamp = data.GetLong("t");
 			
-			if (timestamp > lastPackageTime) {
-				lastPackageTime = timestamp;
+			if (timestamp > lastPackageTime.GetValueOrDefault(data.GetInt("id"))) {
+				lastPackageTime[data.GetInt("id")] = timestamp;
 				
 				Vector3 pos = new Vector3(data.GetFloat( "x"),data.GetFloat( "y"),data.GetFloat( "z"));
 				Quaternion rot = new Quaternion(data.GetFloat( "rx"),data.GetFloat( "ry"),data.GetFloat( "rz"),data.GetFloat( "rw"));
@@ -1106,8 +1109,8 @@ public class NetworkAirplane : MonoBehaviour {
 		} else if (cmd == "mf") {
 			long timestamp = data.GetLong("t");
 			
-			if (timestamp > lastPackageTime) {
-				lastPackageTime = timestamp;
+			if (timestamp > lastPackageTime.GetValueOrDefault(data.GetInt("id"))) {
+				lastPackageTime[data.GetInt("id")] = timestamp;
 				
 				Vector3 pos = new Vector3(data.GetFloat( "x"),data.GetFloat( "y"),data.GetFloat( "z"));
 				Quaternion rot = new Quaternion(data.GetFloat( "rx"),data.GetFloat( "ry"),data.GetFloat( "rz"),data.GetFloat( "rw"));
@@ -1117,6 +1120,7 @@ public class NetworkAirplane : MonoBehaviour {
 				State player = getPlayer("" + id);
 				int carrierId = data.ContainsKey("c") ? data.GetInt("c") : -1;
 				if (carrierId != -1 && !IsCarrierIndex(carrierId)) return;
+				if (carrierId != -1) pos = carriers[carrierId].transform.TransformPoint(pos);
 				if (player == null) {
 					player = new State();
 					User user = smartFox.UserManager.GetUserById(id);
@@ -1209,8 +1213,8 @@ public class NetworkAirplane : MonoBehaviour {
 		} else if (cmd == "mp") {
 			long timestamp = data.GetLong("t");
 			
-			if (timestamp > lastPackageTime) {
-				lastPackageTime = timestamp;
+			if (timestamp > lastPackageTime.GetValueOrDefault(data.GetInt("id"))) {
+				lastPackageTime[data.GetInt("id")] = timestamp;
 				
 				Vector3 pos = new Vector3(data.GetFloat( "x"),data.GetFloat( "y"),data.GetFloat( "z"));
 				Quaternion rot = new Quaternion(data.GetFloat( "rx"),data.GetFloat( "ry"),data.GetFloat( "rz"),data.GetFloat( "rw"));
@@ -1219,6 +1223,7 @@ public class NetworkAirplane : MonoBehaviour {
 				State player = getPlayer("" + id);
 				int carrierId = data.ContainsKey("c") ? data.GetInt("c") : -1;
 				if (carrierId != -1 && !IsCarrierIndex(carrierId)) return;
+				if (carrierId != -1) pos = carriers[carrierId].transform.TransformPoint(pos);
 				if (player == null) {
 					player = new State();
 					User user = smartFox.UserManager.GetUserById(id);
@@ -1297,8 +1302,8 @@ public class NetworkAirplane : MonoBehaviour {
 		} else if (cmd == "mt") {
 			long timestamp = data.GetLong("t");
 			
-			if (timestamp > lastPackageTime) {
-				lastPackageTime = timestamp;
+			if (timestamp > lastPackageTime.GetValueOrDefault(data.GetInt("id"))) {
+				lastPackageTime[data.GetInt("id")] = timestamp;
 				
 				Vector3 pos = new Vector3(data.GetFloat( "x"),data.GetFloat( "y"),data.GetFloat( "z"));
 				Quaternion rot = new Quaternion(data.GetFloat( "rx"),data.GetFloat( "ry"),data.GetFloat( "rz"),data.GetFloat( "rw"));
@@ -1310,6 +1315,7 @@ public class NetworkAirplane : MonoBehaviour {
 				State player = getPlayer("" + id);
 				int carrierId = data.ContainsKey("c") ? data.GetInt("c") : -1;
 				if (carrierId != -1 && !IsCarrierIndex(carrierId)) return;
+				if (carrierId != -1) pos = carriers[carrierId].transform.TransformPoint(pos);
 				if (player == null) {
 					player = new State();
 					User user = smartFox.UserManager.GetUserById(id);

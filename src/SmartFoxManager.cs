@@ -326,7 +326,7 @@ public class SmartFoxManager {
          	if (mywwwscenes == null)
          	{
 				Log ("creating instance scenes");		
-				assetVersion=Mathf.Max(PlayerPrefs.GetInt("AssetVersion", assetVersion));
+				assetVersion=Mathf.Max(PlayerPrefs.GetInt("AssetVersion", assetVersion), assetVersion);
     			mywwwscenes = WWW.LoadFromCacheOrDownload(assetLinkScenes, assetVersionScenes);				
 			}
         	return mywwwscenes;
@@ -343,7 +343,7 @@ public class SmartFoxManager {
          	if (mywww == null)
          	{
 				Log ("creating instance");
-				assetVersion=Mathf.Max(PlayerPrefs.GetInt("AssetVersion", assetVersion));
+				assetVersion=Mathf.Max(PlayerPrefs.GetInt("AssetVersion", assetVersion), assetVersion);
     			mywww = WWW.LoadFromCacheOrDownload(assetLink, assetVersion);				    			
 			}
         	return mywww;
@@ -438,6 +438,7 @@ public class SmartFoxManager {
     	set {
     		if (value!=null && value!=string.Empty)
     		{
+    			ip=value;
     			PlayerPrefs.SetString("serverip", value);    		
     			PlayerPrefs.Save();
     		}

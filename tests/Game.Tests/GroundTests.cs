@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -171,6 +172,40 @@ public class GroundTests
 		body.velocity = Vector3.zero;
 		alpha.Do("touch 80 90 Began");
 		Assert.True(Net.Until(alpha, () => Play.Player.movingCharacter is MovingCharacterAirplane));
+		server.Stop();
+	}
+
+	[Fact]
+	public void TheOtherPlayerSeesAParachuterAndSoldierOnTheMovingCarrierWhereTheyAre()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		string[] script = new string[40];
+		for (int i = 0; i < script.Length; i += 2) { script[i] = "seconds 2"; script[i + 1] = "show"; }
+		OtherPlayer bravo = new OtherPlayer(port, "b@example.com", "Bravo", script);
+		MatchTests.WaitInRoom(server, "Bravo");
+		Play alpha = MatchTests.Join(port, "a@example.com", "Alpha");
+		server.Command("roomvar carrier0 double 0.5 carrier1 double 0 carrierBegins int 0 tankEnabled int 1");
+		Transform carrier = Play.Find("USSTarawaGameLeft").transform;
+		Assert.True(Net.Until(alpha, () => carrier.gameObject.active));
+		alpha.TakeOff();
+		Engine.Realtime = true;
+		try
+		{
+			Rigidbody body = Play.Find("airplane").rigidbody;
+			body.position = carrier.position + new Vector3(0, 30, 0);
+			Play.Find<SetScreen>("Main Camera").gotHit(3f);
+			alpha.Do("frames 2", "click Jump");
+			body.position = carrier.position + new Vector3(0, 9, 0);
+			body.velocity = Vector3.zero;
+			Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("| Choose your vehicle")));
+			alpha.Do("click Walk", "seconds 6");
+		}
+		finally { Engine.Realtime = false; }
+		// The parachuter and then the soldier, both drawn with the parachuter's model.
+		MatchCollection seen = Regex.Matches(bravo.Finish(), @"enemy preParachuter\(Clone\) at \((\S+),");
+		Assert.True(seen.Count >= 3);
+		Assert.All(seen, m => Assert.InRange(float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), carrier.position.x - 15, carrier.position.x + 15));
 		server.Stop();
 	}
 

@@ -22,7 +22,7 @@ public class MatchTests
 	public static void WaitInRoom(Server server, string pilot)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
-		while (!server.Command("players").Contains(pilot + " team a room Game")) {
+		while (!Regex.IsMatch(server.Command("players"), pilot + " team . room Game")) {
 			Assert.True(clock.ElapsedMilliseconds < 30000);
 			System.Threading.Thread.Sleep(50);
 		}
@@ -73,6 +73,34 @@ public class MatchTests
 		Assert.Contains("[Jump]", seen);
 		Assert.Contains("Brought down by Alpha", seen);
 		Assert.Contains("Restartairplane", seen);
+		server.Stop();
+	}
+
+	public static GameObject Pilot(string name)
+	{
+		foreach (GameObject g in Engine.SceneObjects())
+			if (g.tag == "enemy" && g.GetComponent<PropellerManager>() != null && g.GetComponent<PropellerManager>().playerName == name) return g;
+		return null;
+	}
+
+	[Fact]
+	public void EachPlayersMovesAreOrderedByHisOwnClock()
+	{
+		int port;
+		Server server = Net.Start(out port);
+		OtherPlayer bravo = new OtherPlayer(port, "b@example.com", "Bravo", "seconds 20");
+		OtherPlayer charlie = new OtherPlayer(port, "c@example.com", "Charlie", "seconds 20");
+		WaitInRoom(server, "Bravo");
+		WaitInRoom(server, "Charlie");
+		Play alpha = Join(port, "a@example.com", "Alpha");
+		Assert.True(Net.Until(alpha, () => Pilot("Bravo") != null && Pilot("Charlie") != null));
+		// Charlie's machine has been running far longer than Bravo's.
+		string charlieId = Regex.Match(server.Command("players"), @"(\d+) Charlie").Groups[1].Value;
+		server.Command("ext m id=i:" + charlieId + " t=d:1e12 y=d:50 rw=d:1");
+		Net.Until(alpha, () => false, 6000);
+		Assert.NotNull(Pilot("Bravo"));
+		bravo.Finish();
+		charlie.Finish();
 		server.Stop();
 	}
 

@@ -17,6 +17,9 @@ public class MenuTests
 		play.Do("click joystickpick", "press Save");
 		Assert.Contains("button Practice: Practice", play.Screen());
 
+		// A server once told of an older bundle version than this build's own.
+		PlayerPrefs.SetInt("AssetVersion", SmartFoxManager.assetVersion - 1);
+		PlayerPrefs.Save();
 		Play later = new Play(play.Prefs);
 		Assert.DoesNotContain("joystickpick", later.Screen());
 		later.Do("seconds 1.1");
