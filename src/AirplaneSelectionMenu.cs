@@ -379,7 +379,7 @@ public class AirplaneSelectionMenu : MonoBehaviour{
 			GUI.DrawTexture(new Rect(x, y, 18.25f, 19.75f), i < golden? goldStar : greyStar);
 			x += 25;
 		}
-		if (golden != max && airplane.bought && airplane.price/3 <= SmartFoxManager.savings && !airplane.pendingUpgrade){
+		if (golden != max && airplane.bought && airplane.price/2.5f <= SmartFoxManager.savings && !airplane.pendingUpgrade){
 			if (GUI.Button(new Rect(x, y, 30, 20), "Up")){
 				confirmCharacteristic = characteristic;
 				confirmPurchase = true;

@@ -47,6 +47,7 @@ public class GUIFly : MonoBehaviour
 
 	public void ManualStart()
 	{
+		base.CancelInvoke("HideMainMessage");
 		base.transform.position = m_OutPosition;
 		if (base.guiText != null)
 		{

@@ -225,8 +225,7 @@ public class LanguageScript : MonoBehaviour
             if (lang == null)
             {
                 // The dictionary is assigned before the file is read, so if the resource is
-                // missing or a line throws, the partly filled dictionary stays in place and later
-                // calls do not retry the file.
+                // missing, the empty dictionary stays in place and later calls do not retry the file.
                 lang = new Dictionary<string, string>();
                 TextAsset txtAsset = (TextAsset)Resources.Load("Language-" + defaultLanguage);
                 // Each non-empty line is a key, a space and the value; a backslash-n in the value
@@ -237,8 +236,8 @@ public class LanguageScript : MonoBehaviour
                     // Splitting into at most two parts keeps the spaces inside the value; a later
                     // duplicate key overwrites the earlier one.
                     string[] keyvalue = l.Split(new string[] { " " }, 2, System.StringSplitOptions.RemoveEmptyEntries);
-                    // A line with no space yields only one part, so indexing the value throws and
-                    // the catch below ends loading there.
+                    // A line with a key but no value is skipped, so the key shows as itself.
+                    if (keyvalue.Length < 2) continue;
                     lang[keyvalue[0]] = keyvalue[1].Replace("\\n", "\n").Replace("\\b", " ");
                 }
             }

@@ -105,7 +105,12 @@ public class LevelBar : MonoBehaviour
         }
         set
         {
+            if (ce == value)
+            {
+                return;
+            }
             ce = value;
+            title.Text = System.String.Concat(tempExperience + currentExperience, " / ", maxExperience);
         }
     }
 

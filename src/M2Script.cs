@@ -11,6 +11,7 @@ public class M2Script : MonoBehaviour
     private WarningMessages warnings;
     private MissionManager missionManager;
     private bool displayed;
+    private bool accomplished;
 
     // Use this for initialization
     void Start()
@@ -33,9 +34,9 @@ public class M2Script : MonoBehaviour
                     warnings.setText(LanguageScript.getLanguage("HitBrakes"), Color.red, 2);
                 }
             }
-            else
+            else if (!accomplished)
             {
-                // This runs on every frame that the plane stays slow on the airport.
+                accomplished = true;
                 missionManager.MissionAccomplished();
                 SmartFoxManager.UnlockAchievement(873772, "Mission 2 Completed");
             }

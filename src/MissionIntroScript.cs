@@ -45,7 +45,7 @@ public class MissionIntroScript : MonoBehaviour
 		return LoadMissionScreenFromCache(number,false);
 	}
 	private Texture2D LoadMissionScreenFromCache(int number,bool big){
-		if(number >= 7 && big)
+		if(number >= 7 && big && SmartFoxManager.assets != null)
 			return (Texture2D)SmartFoxManager.assets.Load("m7screenshot"+(big?"Big":string.Empty));
 		if(SmartFoxManager.assets != null){
 			return (Texture2D)SmartFoxManager.assets.Load("m"+number+"screenshot" + (big?"Big":string.Empty));

@@ -268,7 +268,7 @@ public class SeekProtection : MonoBehaviour, Colisionable {
 	
 	private Closest getClosestEnemy(){
 		Closest closest = new Closest();
-		closest.position=Vector3.zero;
+		closest.position=xform.position;
 		closest.distance=1000*1000;
 		for (int i=0;i<enemies.Length;i++){
 			if (enemies[i]!= null){

@@ -125,7 +125,7 @@ public class SetScreen : MonoBehaviour {
 	}
 	public void MoveCameraFar() {
 		if(this.distant < 0f || this.distance<2f) {
-			distant = distant * -1f;
+			distant = Mathf.Abs(distant);
 			distance = Mathf.Max(distance + distant, 1f);
 		}
 	}

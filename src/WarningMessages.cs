@@ -20,6 +20,7 @@ public class WarningMessages : MonoBehaviour {
 	}
 
 	public void setText(string text, Color c, int t) {
+		CancelInvoke("hideMe");
 		timeout = t;
 		guiText.enabled = true;
 		guiText.material.color = c;
