@@ -74,11 +74,12 @@ public static class BaseScene {
 	public static void Load () {
 		GameObject root = Build.Obj("BaseGame", null);
 
-		// Four tiles of ground, the map's area (x -5213..2220, z -6584..849) and a margin around it.
+		// Four tiles of ground, the map's area (x -5213..2220, z -6584..849) and a margin around it;
+		// they overlap by 100 m, so a body is never pushed sideways off one tile's edge into a seam.
 		GameObject[] terrains = new GameObject[4];
 		for (int i = 0; i < 4; i++) {
 			Vector3 at = new Vector3(-1500 + (i % 2 == 0 ? 4000 : -4000), -5, -2900 + (i / 2 == 0 ? 4000 : -4000));
-			terrains[i] = Box("terrain" + (i + 1), root, at, new Vector3(8000, 10, 8000));
+			terrains[i] = Box("terrain" + (i + 1), root, at, new Vector3(8100, 10, 8100));
 			terrains[i].tag = "terrain";
 			terrains[i].layer = Ground;
 			terrains[i].AddComponent<MeshRenderer>();

@@ -184,6 +184,7 @@ public class MovingCharacterTank : MovingCharacter{
 	
 	public override void StartEngine(){
 		crashed = false;
+		smoking = false;
 		realCrash = false;
 		brake = false;
 		hitNumber = initHitNumber;
@@ -345,7 +346,7 @@ public class MovingCharacterTank : MovingCharacter{
 		
         grounded = isGrounded();
         doPhysics();
-		rotor.SetRotorSpeed(wheels[0].col.rpm);
+		if(!controlReleased) rotor.SetRotorSpeed(wheels[0].col.rpm);
 
         if (SmartFoxManager.Instance.listenEngine && engineRunning.isPlaying)
         {
@@ -394,7 +395,7 @@ public class MovingCharacterTank : MovingCharacter{
 		float acceleration = 0;
 		
 		if(!crashed && !controlReleased){
-			if(originalRotation==Quaternion.identity) originalRotation = torret.localRotation;
+			if(originalRotation==Quaternion.identity) originalRotation = canon.localRotation;
 			Vector3 euler = torret.localEulerAngles;
 			euler.y += rightJoystick.position.x*3;
 			torret.localRotation = Quaternion.Lerp(torret.localRotation, Quaternion.Euler(euler), 0.3f);

@@ -148,7 +148,7 @@ public class ShowHideAirplane : MonoBehaviour {
 		
 		
 		Vector3 posTank = airplane.position;
-		Vector3 normalPoint = airplane.rotation.eulerAngles;
+		Vector3 normalPoint = Vector3.up;
 		RaycastHit hit;
 		if (Physics.Raycast(airplane.position+Vector3.up * 4, Vector3.down, out hit, 50,1 << 8)) {
 			posTank = hit.point;
@@ -156,7 +156,7 @@ public class ShowHideAirplane : MonoBehaviour {
 		}
 
 		SetLocation(posTank.x,posTank.y+1,posTank.z,airplane.rotation.eulerAngles.x,airplane.rotation.eulerAngles.y,airplane.rotation.eulerAngles.z);
-		SetLookAt(normalPoint);
+		SetLookAt(airplane.position + Vector3.Cross(airplane.right, normalPoint));
 		
 		Quaternion planeRot = transform.rotation;
 		 
@@ -203,7 +203,7 @@ public class ShowHideAirplane : MonoBehaviour {
 			return Random.Range(0,spawns.Length);
 		}
 		
-		if (SmartFoxManager.bombCarriers && spawns.Length > 2) {  // third spawn for bomb carriers/blenheims (spawn0 = axis only, spawn1 = allied only, spawn2 = bombers, spawn3 = allied fighters
+		if (SmartFoxManager.bombCarriers && spawns.Length > 3) {  // third spawn for bomb carriers/blenheims (spawn0 = axis only, spawn1 = allied only, spawn2 = bombers, spawn3 = allied fighters
 			if (index == 0 || index == 3 || index == 4 || index == 7 ||index == 8) {
 				return 3;
 			}

@@ -22,9 +22,10 @@ public class GroundTests
 		return alpha;
 	}
 
+	// Down low, on the seam of two tiles of the terrain, where the soldier must stand and not sink.
 	private static Play Landed(Server server, int port)
 	{
-		Play alpha = Jumped(server, port, BaseScene.FriendRunway + new Vector3(300, 60, 0));
+		Play alpha = Jumped(server, port, new Vector3(-1500, 9, -4700));
 		Assert.True(Net.Until(alpha, () => alpha.Screen().Contains("| Choose your vehicle")));
 		return alpha;
 	}
@@ -88,9 +89,13 @@ public class GroundTests
 		Assert.True(body.position.y - y > 0.2f);
 		alpha.Do("seconds 2", "press Fire", "frames 2");
 		Assert.Equal("41", Play.Find<SpriteText>("personFires").Text);
-		body.rotation = Quaternion.LookRotation(soldier.tank.transform.position - body.position);
+		// The tank east of the soldier, who walks into it: the tank keeps his heading.
+		Transform tank = soldier.tank.transform;
+		tank.position = new Vector3(body.position.x + 10, tank.position.y, body.position.z);
+		body.rotation = Quaternion.Euler(0, 90, 0);
 		alpha.Do("touch 80 150 Began");
 		Assert.True(Net.Until(alpha, () => Play.Player.movingCharacter is MovingCharacterTank));
+		Assert.InRange(Mathf.DeltaAngle(90, body.eulerAngles.y), -5f, 5f);
 		server.Stop();
 	}
 
