@@ -8,7 +8,7 @@ public class CarrierMultiplayerMove : MonoBehaviour, Colisionable {
 	public Transform[] path;
 	public float speed = 5f;
 	private double percentage;
-	private float hl = 10f;
+	private float m_hitsLeft = 10f;
 	private float traveled;
 
 	// Whose carrier it is: the capture bar runs from -1 (team b) to 1 (team a).
@@ -30,13 +30,13 @@ public class CarrierMultiplayerMove : MonoBehaviour, Colisionable {
 	}
 
 	public float hitsLeft {
-		get { return hl; }
+		get { return m_hitsLeft; }
 		set {
-			hl = value;
+			m_hitsLeft = value;
 			Vector3 scale = healthBar.localScale;
-			scale.x = Mathf.Max(0f, hl / 10f);
+			scale.x = Mathf.Max(0f, m_hitsLeft / 10f);
 			healthBar.localScale = scale;
-			if (hl <= 0f) {
+			if (m_hitsLeft <= 0f) {
 				((NetworkAirplane)GameObject.Find("airplane").GetComponent(typeof(NetworkAirplane))).CarrierDown();
 			}
 		}

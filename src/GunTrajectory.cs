@@ -3,13 +3,13 @@ using UnityEngine;
 public class GunTrajectory : MonoBehaviour, Weapon {
 	public float power = 0.25f;
 	public float range = 1000f;
-	private int ayermark = -1;
+	private int m_layermark = -1;
 	private NetworkAirplane network;
 	private SetScreen screen;
 
 	public int layermark {
-		get { return ayermark; }
-		set { ayermark = value; }
+		get { return m_layermark; }
+		set { m_layermark = value; }
 	}
 
 	void Start () {

@@ -12,19 +12,19 @@ public class Healthbar : MonoBehaviour, Colisionable {
 	public float hitsToDie = 3;
 	public Color color=new Color(57/255f,192/255f,94/255f);
 	private bool crashed;
-	private float hl = 3;
+	private float m_hitsLeft = 3;
 
 
 	public float hitsLeft {
 
-		get { return hl; }
+		get { return m_hitsLeft; }
 
 		set {
 			if(crashed){
 				return;
 			}
-			hl=value;
-			if(hl<=0){
+			m_hitsLeft=value;
+			if(m_hitsLeft<=0){
 				crashed=true;
 
 				BeginSmoke();

@@ -28,8 +28,8 @@ public class LevelBar : MonoBehaviour
     /// Scale factors from a 480 by 320 reference layout to the real screen, set in Awake; before
     /// that they are zero.
     /// </summary>
-    private float xOffset;
-    private float yOffset;
+    private float xScale;
+    private float yScale;
 
     /// <summary>
     /// The outer bar shows current plus pending experience; experienceRect is the inner bar for
@@ -39,9 +39,9 @@ public class LevelBar : MonoBehaviour
     private Rect experienceRect;
     private Rect badgePosition;
 
-    private float ce = 100f;
-    private float te = 100f;
-    private float me = 100f;
+    private float m_currentExperience = 100f;
+    private float m_tempExperience = 100f;
+    private float m_maxExperience = 100f;
 
     public int savingsAmount
     {
@@ -76,8 +76,8 @@ public class LevelBar : MonoBehaviour
             }
             SmartFoxManager.rankId = value;
             // Only the vertical position changes: the row comes from Ranks.getVerticalPos, offset
-            // by 5 reference units and scaled by yOffset.
-            badgePosition = new Rect(badgePosition.x, (5f + Ranks.getVerticalPos(rankId)) * yOffset, badgePosition.width, badgePosition.height);
+            // by 5 reference units and scaled by yScale.
+            badgePosition = new Rect(badgePosition.x, (5f + Ranks.getVerticalPos(rankId)) * yScale, badgePosition.width, badgePosition.height);
             // Clan members, whose clanid variable is present and not -1, get the clan name on a
             // first line above the rank.
             if (SmartFoxManager.Connection.MySelf.ContainsVariable("clanid") && SmartFoxManager.Connection.MySelf.GetVariable("clanid").GetIntValue() != -1)
@@ -101,15 +101,15 @@ public class LevelBar : MonoBehaviour
         get
         {
             // Capped at the maximum, so the inner bar stays within its 93-unit reference width.
-            return Mathf.Min(ce, maxExperience);
+            return Mathf.Min(m_currentExperience, maxExperience);
         }
         set
         {
-            if (ce == value)
+            if (m_currentExperience == value)
             {
                 return;
             }
-            ce = value;
+            m_currentExperience = value;
             title.Text = System.String.Concat(tempExperience + currentExperience, " / ", maxExperience);
         }
     }
@@ -120,15 +120,15 @@ public class LevelBar : MonoBehaviour
         {
             // Capped to the room left above current experience; for example, max 100, current 80
             // and temp 50 give 20, so the outer bar ends exactly at full.
-            return Mathf.Min(te, maxExperience - currentExperience);
+            return Mathf.Min(m_tempExperience, maxExperience - currentExperience);
         }
         set
         {
-            if (te == value)
+            if (m_tempExperience == value)
             {
                 return;
             }
-            te = value;
+            m_tempExperience = value;
             // The label shows capped current plus pending over the maximum, which is 100 / 100 in
             // that example.
             title.Text = System.String.Concat(tempExperience + currentExperience, " / ", maxExperience);
@@ -139,15 +139,15 @@ public class LevelBar : MonoBehaviour
     {
         get
         {
-            return me;
+            return m_maxExperience;
         }
         set
         {
-            if (me == value)
+            if (m_maxExperience == value)
             {
                 return;
             }
-            me = value;
+            m_maxExperience = value;
             title.Text = System.String.Concat(tempExperience + currentExperience, " / ", maxExperience);
         }
     }
@@ -168,17 +168,17 @@ public class LevelBar : MonoBehaviour
         {
             rankName.Text = System.String.Concat(Ranks.getRankName(SmartFoxManager.rankId), " (", SmartFoxManager.rankId, ")");
         }
-        this.xOffset = (float)Screen.width / 480f;
-        this.yOffset = (float)Screen.height / 320f;
-        this.temporaryRect = new Rect(197f * this.xOffset, 8f * this.yOffset, 93f * this.xOffset, 1f * this.yOffset);
-        this.experienceRect = new Rect(197f * this.xOffset, 8f * this.yOffset, 93f * this.xOffset, 1f * this.yOffset);
+        this.xScale = (float)Screen.width / 480f;
+        this.yScale = (float)Screen.height / 320f;
+        this.temporaryRect = new Rect(197f * this.xScale, 8f * this.yScale, 93f * this.xScale, 1f * this.yScale);
+        this.experienceRect = new Rect(197f * this.xScale, 8f * this.yScale, 93f * this.xScale, 1f * this.yScale);
         this.network = (NetworkAirplane)GameObject.Find("airplane").GetComponent(typeof(NetworkAirplane));
         this.airplane = (MovingAirplane)GameObject.Find("airplane").GetComponent(typeof(MovingAirplane));
         this.savings.Text = SmartFoxManager.savings.ToString("#,#");
         // With the starting values of 100 each, pending is capped to 0 and the label reads 100 /
         // 100 until the setters change it.
         this.title.Text = System.String.Concat(tempExperience + currentExperience, " / ", maxExperience);
-        badgePosition = new Rect(157f * xOffset, (5f + Ranks.getVerticalPos(rankId)) * yOffset, 16f * xOffset, 16f * yOffset);
+        badgePosition = new Rect(157f * xScale, (5f + Ranks.getVerticalPos(rankId)) * yScale, 16f * xScale, 16f * yScale);
     }
     public void OnGUI()
     {
@@ -186,8 +186,8 @@ public class LevelBar : MonoBehaviour
         // widths of 37.2 and 55.8 reference units before scaling.
         float num = this.currentExperience / this.maxExperience;
         float num2 = (this.tempExperience + this.currentExperience) / maxExperience;
-        this.experienceRect.width = 93f * num * this.xOffset;
-        this.temporaryRect.width = 93f * num2 * this.xOffset;
+        this.experienceRect.width = 93f * num * this.xScale;
+        this.temporaryRect.width = 93f * num2 * this.xScale;
         // Empty bars are skipped; the outer bar is drawn first so that the inner bar covers its
         // left part.
         if (num2 != 0.0)

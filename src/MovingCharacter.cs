@@ -43,7 +43,7 @@ public abstract class MovingCharacter: MonoBehaviour{
 	}
 				
 	public virtual float getSpeed(){
-		return e;
+		return speedKmph;
 	}
 	
 	public NetworkAirplane network;
@@ -89,7 +89,7 @@ public abstract class MovingCharacter: MonoBehaviour{
 	}
 	
 	protected float maxspeed;
-	protected float e;
+	protected float speedKmph;
 	
 	private int bombs = 2;
 	private int fires = 450;

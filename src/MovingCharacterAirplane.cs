@@ -439,7 +439,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 			return;
 		}
 		
-		e = getRigidbody().velocity.magnitude * 3.6f;
+		speedKmph = getRigidbody().velocity.magnitude * 3.6f;
 		
 		ComputeSpeedometer ();
 		ComputeAltimeter ();
@@ -505,7 +505,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 	}
 
 	private void ComputeSpeedometer(){
-		speedText.transform.rotation = Quaternion.AngleAxis(-e * 360f/260f,Vector3.forward);
+		speedText.transform.rotation = Quaternion.AngleAxis(-speedKmph * 360f/260f,Vector3.forward);
 	}
 
 	private void ComputeAltimeter(){

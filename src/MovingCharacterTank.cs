@@ -13,7 +13,6 @@ public class MovingCharacterTank : MovingCharacter{
 	private float weight=2000f;
 
 	private bool grounded = false;
-	private float speedKmph { get { return e; } set { e = value; } }
 	public float suspensionDistance = 0.1f; 
 	public float springs = 100f; 
 	public float dampers = 1f; 

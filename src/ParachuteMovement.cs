@@ -15,8 +15,8 @@ public class ParachuteMovement : MonoBehaviour, Colisionable, EngineManager {
 	private bool networkPlayer = false;
 	private Color fontColor = Color.blue;
 	private bool dualG;
-	private float cceleration;
-	private float otor;
+	private float m_acceleration;
+	private float m_rotor;
 	private NetworkAirplane network;
 
 	public Transform wheelFRp { get { return null; } }
@@ -28,12 +28,12 @@ public class ParachuteMovement : MonoBehaviour, Colisionable, EngineManager {
 		set { dualG = value; }
 	}
 	public float acceleration {
-		get { return cceleration; }
-		set { cceleration = value; }
+		get { return m_acceleration; }
+		set { m_acceleration = value; }
 	}
 	public float rotor {
-		get { return otor; }
-		set { otor = value; }
+		get { return m_rotor; }
+		set { m_rotor = value; }
 	}
 
 	void Start () {

@@ -21,8 +21,8 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager {
 	public string playerName;
 	public string id;
 	private bool dualG = false;
-	private float cceleration;
-	private float otor;
+	private float m_acceleration;
+	private float m_rotor;
 	private float speed;
 	private bool networkPlayer = false;
 	private Color fontColor = Color.blue;
@@ -37,12 +37,12 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager {
 		set { dualG = value; }
 	}
 	public float acceleration {
-		get { return cceleration; }
-		set { cceleration = value; }
+		get { return m_acceleration; }
+		set { m_acceleration = value; }
 	}
 	public float rotor {
-		get { return otor; }
-		set { otor = value; }
+		get { return m_rotor; }
+		set { m_rotor = value; }
 	}
 
 	void Start () {
@@ -76,7 +76,7 @@ public class PropellerManager : MonoBehaviour, Colisionable, EngineManager {
 	}
 
 	public float GetTrust (float airdensity, float speedSquared) {
-		return trustcoefficient * fansurface * airdensity * otor * otor;
+		return trustcoefficient * fansurface * airdensity * m_rotor * m_rotor;
 	}
 
 	public float GetWingAngle () {

@@ -5,8 +5,8 @@ public class SetScreen : MonoBehaviour {
 	public MovingAirplane movingAirplane;
 	public CustomHudManager hudManager;
 	public Transform target; // The target we're tracking
-	private static float yOffset = 0;
-	private static float xOffset = 0;
+	private static float yScale = 0;
+	private static float xScale = 0;
 	public Transform aimingTarget;
 	public float distance = 10f;  // distance away from the target
 	public float maxDistance = 5f;
@@ -30,7 +30,7 @@ public class SetScreen : MonoBehaviour {
 	public int maxsnow = 20;
 	public BulletLine bulletLine;
 	public BulletLine bulletLine2;
-	private bool dualg = false;
+	private bool m_dualGun = false;
 	private int shotNumber = 0;
 	private bool rotating {
 		get {
@@ -88,11 +88,11 @@ public class SetScreen : MonoBehaviour {
 				this.fireRate = 0.5f;
 				return false;
 			}
-			if(dualg)
+			if(m_dualGun)
 				this.fireRate = 0.15f;
 			else
 				this.fireRate = 0.2f;
-			return dualg;
+			return m_dualGun;
 		}
 		set {
 			if(value) {
@@ -106,7 +106,7 @@ public class SetScreen : MonoBehaviour {
 			if(hudManager.isPersonView()) {
 				this.fireRate = 0.5f;
 			}
-			this.dualg = value;
+			this.m_dualGun = value;
 		}
 	}
 	private Color myred = new Color(0.8039216f, 0.6627451f, 0.6156863f);
@@ -225,8 +225,8 @@ public class SetScreen : MonoBehaviour {
 
 	}
 	void Start() {
-		xOffset = Screen.width / 480.0f;
-		yOffset = Screen.height / 320.0f;
+		xScale = Screen.width / 480.0f;
+		yScale = Screen.height / 320.0f;
 		missionManager = (MissionManager)GameObject.Find("MissionManager").GetComponent(typeof(MissionManager));
 		missionManager.SetScreenManagerScript(this);
 
@@ -240,10 +240,10 @@ public class SetScreen : MonoBehaviour {
 		}
 	}
 	public int CalcWidth(float width) {
-		return (int)(width * SetScreen.xOffset);
+		return (int)(width * SetScreen.xScale);
 	}
 	public int CalcHeight(float height) {
-		return (int)(height * SetScreen.yOffset);
+		return (int)(height * SetScreen.yScale);
 	}
 	private void transposeTransform(GUITexture change) {
 		change.pixelInset = new Rect(CalcWidth(change.pixelInset.x), CalcHeight(change.pixelInset.y),

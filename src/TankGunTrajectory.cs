@@ -9,10 +9,10 @@ public class TankGunTrajectory : MonoBehaviour,Weapon {
 	public GameObject tankBullet;
 	public GameObject tankFireShot;
 	public Rigidbody tank;
-	private int ayermark = 0;
+	private int m_layermark = 0;
 	public int layermark {
-		get { return ayermark; }
-		set { ayermark = value; }
+		get { return m_layermark; }
+		set { m_layermark = value; }
 	}
 	public int power=3;
 	private ArrayList targets = new ArrayList();

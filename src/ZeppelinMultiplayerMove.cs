@@ -6,20 +6,20 @@ public class ZeppelinMultiplayerMove : MonoBehaviour, ColisionableZep {
 	public Transform[] path;
 	public float speed = 8f;
 	public float hitsToDie = 20f;
-	private float hl = 20f;
+	private float m_hitsLeft = 20f;
 	private int fans = 2;
 	private int next;
 	private bool down;
 
 	// The hull's health, as the game room's zepLife says; at zero the zeppelin is down.
 	public float hitsLeft {
-		get { return hl; }
+		get { return m_hitsLeft; }
 		set {
-			hl = value;
+			m_hitsLeft = value;
 			Vector3 scale = healthBar.localScale;
-			scale.x = Mathf.Max(0f, hl / hitsToDie);
+			scale.x = Mathf.Max(0f, m_hitsLeft / hitsToDie);
 			healthBar.localScale = scale;
-			if (hl <= 0f && !down) {
+			if (m_hitsLeft <= 0f && !down) {
 				down = true;
 				rigidbody.useGravity = true;
 				((NetworkAirplane)GameObject.Find("airplane").GetComponent(typeof(NetworkAirplane))).ZeppelinDown();

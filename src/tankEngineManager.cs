@@ -27,15 +27,15 @@ public class TankEngineManager : MonoBehaviour,Colisionable,EngineManager {
 		get { return dualG; }
 		set { dualG = value; }
 	}
-	float cceleration;
+	float m_acceleration;
 	public float acceleration {
-		get { return cceleration; }
-		set { cceleration = value; }
+		get { return m_acceleration; }
+		set { m_acceleration = value; }
 	}
-	float otor;
+	float m_rotor;
 	public float rotor {
-		get { return otor; }
-		set { otor = value; }
+		get { return m_rotor; }
+		set { m_rotor = value; }
 	}
 	public Transform targetToFollow;
 	public float trust;
