@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class GUIBackground : MonoBehaviour
@@ -19,48 +18,48 @@ public class GUIBackground : MonoBehaviour
 		}
 		if (reposition)
 		{
-			float num = (float)Screen.width / 480f;
-			float num2 = (float)Screen.height / 320f;
-			change.pixelInset = new Rect(-240f * num, -160f * num2, (float)Screen.width, (float)Screen.height);
+			float scaleX = Screen.width / 480f;
+			float scaleY = Screen.height / 320f;
+			change.pixelInset = new Rect(-240f * scaleX, -160f * scaleY, Screen.width, Screen.height);
 		}
 		else
 		{
-			change.pixelInset = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+			change.pixelInset = new Rect(0f, 0f, Screen.width, Screen.height);
 		}
 	}
 
 	public void HideMainMessage()
 	{
-		if (base.guiTexture.texture != null)
+		if (guiTexture.texture != null)
 		{
-			base.guiTexture.texture = new Texture2D(1, 1);
+			guiTexture.texture = new Texture2D(1, 1);
 		}
-		base.gameObject.active = false;
+		gameObject.active = false;
 		Resources.UnloadUnusedAssets();
 		System.GC.Collect();
 	}
 
 	public void ShowMainMessage()
 	{
-		if (base.guiTexture.texture == null)
+		if (guiTexture.texture == null)
 		{
-			Texture2D texture2 = LoadMissionScreenFromCache();
-			if (texture2 != null)
+			Texture2D missionScreen = LoadMissionScreenFromCache();
+			if (missionScreen != null)
 			{
-				base.guiTexture.texture = texture2;
+				guiTexture.texture = missionScreen;
 				if (!initialized)
 				{
-					base.Invoke("transposeMe", 0.2f);
+					Invoke("transposeMe", 0.2f);
 				}
 				else
 				{
-					transposeTransform(base.guiTexture);
+					transposeTransform(guiTexture);
 				}
 			}
 		}
 		else
 		{
-			base.guiTexture.texture = LoadMissionScreenFromCache();
+			guiTexture.texture = LoadMissionScreenFromCache();
 		}
 	}
 
@@ -91,6 +90,6 @@ public class GUIBackground : MonoBehaviour
 	public void transposeMe()
 	{
 		initialized = true;
-		transposeTransform(base.guiTexture);
+		transposeTransform(guiTexture);
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using UnityEngine;
 
@@ -8,7 +7,7 @@ public class GUIFly : MonoBehaviour
 
 	public string japanFont = "cinecaption_Smaller";
 
-	public GUIFly.InterpolationType m_InterpolationType = GUIFly.InterpolationType.Sinusoidal;
+	public InterpolationType m_InterpolationType = InterpolationType.Sinusoidal;
 
 	public FontStyle style;
 
@@ -40,42 +39,42 @@ public class GUIFly : MonoBehaviour
 		{
 			return;
 		}
-		float num = (float)Screen.width / 480f;
-		float num2 = (float)Screen.height / 320f;
-		change.pixelInset = new Rect(change.pixelInset.x * num, change.pixelInset.y * num2, change.pixelInset.width * num, change.pixelInset.height * num2);
+		float scaleX = Screen.width / 480f;
+		float scaleY = Screen.height / 320f;
+		change.pixelInset = new Rect(change.pixelInset.x * scaleX, change.pixelInset.y * scaleY, change.pixelInset.width * scaleX, change.pixelInset.height * scaleY);
 	}
 
 	public void ManualStart()
 	{
-		base.CancelInvoke("HideMainMessage");
-		base.transform.position = m_OutPosition;
-		if (base.guiText != null)
+		CancelInvoke("HideMainMessage");
+		transform.position = m_OutPosition;
+		if (guiText != null)
 		{
 			if (LanguageScript.defaultLanguage == "jp")
 			{
-				base.guiText.font = (Font)Resources.Load(japanFont);
-				base.guiText.material = base.guiText.font.material;
+				guiText.font = (Font)Resources.Load(japanFont);
+				guiText.material = guiText.font.material;
 			}
 			else if (baseFont != "Courier" && baseFont != "CourierBold")
 			{
-				base.guiText.font = (Font)Resources.Load(baseFont);
-				base.guiText.material = base.guiText.font.material;
+				guiText.font = (Font)Resources.Load(baseFont);
+				guiText.material = guiText.font.material;
 			}
 		}
-		base.Invoke("ShowMainMessage", timeToStart);
+		Invoke("ShowMainMessage", timeToStart);
 	}
 
 	private void OnDisable()
 	{
-		base.transform.position = m_OutPosition;
+		transform.position = m_OutPosition;
 	}
 
 	private void Start()
 	{
-		base.transform.position = m_FromPosition;
+		transform.position = m_FromPosition;
 		if (missionNumber == 0)
 		{
-			PositionAlter(base.guiTexture);
+			PositionAlter(guiTexture);
 		}
 		if (autoStart)
 		{
@@ -87,14 +86,14 @@ public class GUIFly : MonoBehaviour
 	{
 		SetText(s, Color.white);
 		ManualStart();
-		base.gameObject.active = true;
+		gameObject.active = true;
 	}
 
 	public void SetTextAndBegin(string s, Color c)
 	{
 		SetText(s, c);
 		ManualStart();
-		base.gameObject.active = true;
+		gameObject.active = true;
 	}
 
 	public void SetText(string s)
@@ -104,72 +103,72 @@ public class GUIFly : MonoBehaviour
 
 	public void SetText(string s, Color c)
 	{
-		base.guiText.text = s;
-		base.guiText.material.color = c;
+		guiText.text = s;
+		guiText.material.color = c;
 	}
 
 	private IEnumerator Fly(bool flyIn)
 	{
 		Vector3 targetPosition = flyIn ? m_InPosition : m_OutPosition;
 		float startTime = Time.time;
-		Vector3 startPosition = base.transform.position;
+		Vector3 startPosition = transform.position;
 
 		while (Time.time < startTime + m_TravelTime)
 		{
 			switch (m_InterpolationType)
 			{
 			case InterpolationType.Linear:
-				base.transform.position = Vector3.Lerp(startPosition, targetPosition, (Time.time - startTime) / m_TravelTime);
+				transform.position = Vector3.Lerp(startPosition, targetPosition, (Time.time - startTime) / m_TravelTime);
 				break;
 			case InterpolationType.Sinusoidal:
-				base.transform.position = Sinerp(startPosition, targetPosition, (Time.time - startTime) / m_TravelTime);
+				transform.position = Sinerp(startPosition, targetPosition, (Time.time - startTime) / m_TravelTime);
 				break;
 			case InterpolationType.Hermite:
-				base.transform.position = Hermite(startPosition, targetPosition, (Time.time - startTime) / m_TravelTime);
+				transform.position = Hermite(startPosition, targetPosition, (Time.time - startTime) / m_TravelTime);
 				break;
 			}
 			yield return 0;
 		}
 
-		base.transform.position = targetPosition;
+		transform.position = targetPosition;
 		if (!flyIn)
 		{
 			if (missionNumber != 0)
 			{
-				base.guiTexture.texture = new Texture2D(1, 1);
+				guiTexture.texture = new Texture2D(1, 1);
 			}
-			base.gameObject.active = false;
+			gameObject.active = false;
 		}
 	}
 
 	public void ShowMainMessage()
 	{
-		base.transform.position = m_FromPosition;
+		transform.position = m_FromPosition;
 		if (missionNumber != 0)
 		{
-			if (base.guiTexture.texture == null)
+			if (guiTexture.texture == null)
 			{
-				base.guiTexture.texture = GameObject.Find("MissionIntro").GetComponent<MissionIntroScript>().getMissionTexture(missionNumber - 1);
-				PositionAlter(base.guiTexture);
+				guiTexture.texture = GameObject.Find("MissionIntro").GetComponent<MissionIntroScript>().getMissionTexture(missionNumber - 1);
+				PositionAlter(guiTexture);
 			}
 			else
 			{
-				base.guiTexture.texture = GameObject.Find("MissionIntro").GetComponent<MissionIntroScript>().getMissionTexture(missionNumber - 1);
+				guiTexture.texture = GameObject.Find("MissionIntro").GetComponent<MissionIntroScript>().getMissionTexture(missionNumber - 1);
 			}
 		}
-		base.gameObject.active = true;
-		base.StartCoroutine(Fly(true));
+		gameObject.active = true;
+		StartCoroutine(Fly(true));
 		if (autoStop)
 		{
-			base.Invoke("HideMainMessage", timeToStop);
+			Invoke("HideMainMessage", timeToStop);
 		}
 	}
 
 	public void HideMainMessage()
 	{
-		if (base.gameObject.active)
+		if (gameObject.active)
 		{
-			base.StartCoroutine(Fly(false));
+			StartCoroutine(Fly(false));
 		}
 	}
 
@@ -185,7 +184,7 @@ public class GUIFly : MonoBehaviour
 
 	private static float Sinerp(float start, float end, float value)
 	{
-		return Mathf.Lerp(start, end, Mathf.Sin(value * ((float)Math.PI) * 0.5f));
+		return Mathf.Lerp(start, end, Mathf.Sin(value * Mathf.PI * 0.5f));
 	}
 
 	private static float Hermite(float start, float end, float value)

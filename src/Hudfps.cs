@@ -1,5 +1,3 @@
-using System;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class HUDFPS : MonoBehaviour
@@ -97,7 +95,7 @@ public class HUDFPS : MonoBehaviour
 		framesIn5Secs++;
 		if (timeIntervalLeft <= 0f)
 		{
-			fpsIn5Secs = (float)framesIn5Secs / timeInterval;
+			fpsIn5Secs = framesIn5Secs / timeInterval;
 			framesIn5Secs = 0;
 			timeIntervalLeft = timeInterval;
 			if (fpsIn5Secs < 15f)
@@ -135,20 +133,20 @@ public class HUDFPS : MonoBehaviour
 				}
 			}
 		}
-		if ((bool)guiText && guiText.enabled)
+		if (guiText && guiText.enabled)
 		{
 			timeleft -= Time.deltaTime;
 			accum += Time.timeScale / Time.deltaTime;
 			frames++;
 			if (timeleft <= 0f)
 			{
-				float num = accum / (float)frames;
-				guiText.text = $"{num:F2} FPS {fpsIn5Secs:F2} AVG";
-				if (num < 10f)
+				float fps = accum / frames;
+				guiText.text = $"{fps:F2} FPS {fpsIn5Secs:F2} AVG";
+				if (fps < 10f)
 				{
 					guiText.material.color = Color.red;
 				}
-				else if (num < 30f)
+				else if (fps < 30f)
 				{
 					guiText.material.color = Color.yellow;
 				}

@@ -91,10 +91,10 @@ public class LanguageScript : MonoBehaviour
                     if (sprites[i] is AutoSpriteControlBase)
                     {
                         AutoSpriteControlBase c = (AutoSpriteControlBase)sprites[i];
-                        string py = getLanguage(names[i]);
+                        string translated = getLanguage(names[i]);
                         // Unchanged text skips all font and size work, so repeated Reload calls
                         // leave it alone.
-                        if (!py.Equals(c.Text))
+                        if (!translated.Equals(c.Text))
                         {
                             if (!(c is UIStateToggleBtn))
                             {
@@ -111,7 +111,7 @@ public class LanguageScript : MonoBehaviour
                                 c.spriteText.SetFont((TextAsset)Resources.Load("cinecaptiontxt"), (Material)Resources.Load("cinecaptionmat"));
 
                             }
-                            c.Text = py;
+                            c.Text = translated;
                             // Text without an explicit line break is shrunk in 0.5 steps until it
                             // renders on one line; for example, a size 24 label that wraps to two
                             // lines tries 23.5, then 23, and so on.
@@ -124,8 +124,8 @@ public class LanguageScript : MonoBehaviour
                     else
                     {
                         SpriteText ts = (SpriteText)sprites[i];
-                        string pz = getLanguage(names[i]);
-                        if (!pz.Equals(ts.Text))
+                        string translated = getLanguage(names[i]);
+                        if (!translated.Equals(ts.Text))
                         {
                             if (defaultLanguage == "jp" && ts.font.name != "cinecaptiontxt")
                             {
@@ -134,7 +134,7 @@ public class LanguageScript : MonoBehaviour
                                 ts.SetCharacterSize(ts.characterSize - 12f);
                                 ts.SetFont((TextAsset)Resources.Load("cinecaptiontxt"), (Material)Resources.Load("cinecaptionmat"));
                             }
-                            ts.Text = pz;
+                            ts.Text = translated;
                         }
                     }
                 }
@@ -146,8 +146,8 @@ public class LanguageScript : MonoBehaviour
                     if (sprites[i] is AutoSpriteControlBase)
                     {
                         AutoSpriteControlBase c = (AutoSpriteControlBase)sprites[i];
-                        string pz = getLanguage(sname);
-                        if (!pz.Equals(c.Text))
+                        string translated = getLanguage(sname);
+                        if (!translated.Equals(c.Text))
                         {
                             if (!(c is UIStateToggleBtn))
                             {
@@ -159,7 +159,7 @@ public class LanguageScript : MonoBehaviour
                                 c.spriteText.SetCharacterSize(c.spriteText.characterSize - 20f);
                                 c.spriteText.SetFont((TextAsset)Resources.Load("cinecaptiontxt"), (Material)Resources.Load("cinecaptionmat"));
                             }
-                            c.Text = pz;
+                            c.Text = translated;
                             while (!c.Text.Contains("\n") && c.spriteText.GetDisplayLineCount() > 1)
                             {
                                 c.spriteText.SetCharacterSize(c.spriteText.characterSize - 0.5f);
@@ -169,15 +169,15 @@ public class LanguageScript : MonoBehaviour
                     else
                     {
                         SpriteText ts = (SpriteText)sprites[i];
-                        string qa = getLanguage(sname);
-                        if (!qa.Equals(ts.Text))
+                        string translated = getLanguage(sname);
+                        if (!translated.Equals(ts.Text))
                         {
                             if (defaultLanguage == "jp" && ts.font.name != "cinecaptiontxt")
                             {
                                 ts.SetCharacterSize(ts.characterSize - 12f);
                                 ts.SetFont((TextAsset)Resources.Load("cinecaptiontxt"), (Material)Resources.Load("cinecaptionmat"));
                             }
-                            ts.Text = qa;
+                            ts.Text = translated;
                         }
                     }
                 }

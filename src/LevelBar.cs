@@ -168,8 +168,8 @@ public class LevelBar : MonoBehaviour
         {
             rankName.Text = System.String.Concat(Ranks.getRankName(SmartFoxManager.rankId), " (", SmartFoxManager.rankId, ")");
         }
-        this.xScale = (float)Screen.width / 480f;
-        this.yScale = (float)Screen.height / 320f;
+        this.xScale = Screen.width / 480f;
+        this.yScale = Screen.height / 320f;
         this.temporaryRect = new Rect(197f * this.xScale, 8f * this.yScale, 93f * this.xScale, 1f * this.yScale);
         this.experienceRect = new Rect(197f * this.xScale, 8f * this.yScale, 93f * this.xScale, 1f * this.yScale);
         this.network = (NetworkAirplane)GameObject.Find("airplane").GetComponent(typeof(NetworkAirplane));
@@ -184,17 +184,17 @@ public class LevelBar : MonoBehaviour
     {
         // Both are fractions of the maximum; for example, current 40, pending 20 and max 100 give
         // widths of 37.2 and 55.8 reference units before scaling.
-        float num = this.currentExperience / this.maxExperience;
-        float num2 = (this.tempExperience + this.currentExperience) / maxExperience;
-        this.experienceRect.width = 93f * num * this.xScale;
-        this.temporaryRect.width = 93f * num2 * this.xScale;
+        float experienceRatio = this.currentExperience / this.maxExperience;
+        float totalRatio = (this.tempExperience + this.currentExperience) / maxExperience;
+        this.experienceRect.width = 93f * experienceRatio * this.xScale;
+        this.temporaryRect.width = 93f * totalRatio * this.xScale;
         // Empty bars are skipped; the outer bar is drawn first so that the inner bar covers its
         // left part.
-        if (num2 != 0.0)
+        if (totalRatio != 0f)
         {
             GUI.DrawTexture(this.temporaryRect, this.outerTexture);
         }
-        if (num != 0f)
+        if (experienceRatio != 0f)
         {
             GUI.DrawTexture(this.experienceRect, this.innerTexture);
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Sfs2X;
-using Sfs2X.Entities.Variables;
 
 public class MovingAirplane : MonoBehaviour {
 	Vector3 airplaneCenterOfMass = Vector3.zero;
@@ -429,7 +428,7 @@ public class MovingAirplane : MonoBehaviour {
 		sc = (ShowHideAirplane) GameObject.Find("planeHolder").GetComponent(typeof(ShowHideAirplane));
 		ChangeMovingCharacter(CustomHudManager.HudTypeEnum.airplaneHud);
 		useGUILayout = false;
-		warnings = (WarningMessages)((MissionManager) GameObject.Find("MissionManager").GetComponent(typeof(MissionManager))).warnings;
+		warnings = ((MissionManager) GameObject.Find("MissionManager").GetComponent(typeof(MissionManager))).warnings;
 		if (SmartFoxManager.IsConnected()) {
 			fireText.text = ""+numberOfFires;
 			fireText.gameObject.active = true;
@@ -448,7 +447,7 @@ public class MovingAirplane : MonoBehaviour {
 		if (SmartFoxManager.IsMultiplayer) {
 			network.carriers = carriers;
 			if (SmartFoxManager.allVsAll || SmartFoxManager.bombCarriers || SmartFoxManager.room.ContainsVariable("dogfightBegins") || SmartFoxManager.carrierBegins != -1 || SmartFoxManager.room.ContainsVariable("carrierBegins")) {
-				SmartFoxManager.carrierBegins = ((UserVariable)SmartFoxManager.room.GetVariable("carrierBegins")).GetIntValue();
+				SmartFoxManager.carrierBegins = SmartFoxManager.room.GetVariable("carrierBegins").GetIntValue();
 				if (SmartFoxManager.carrierBegins != -1) {
 					if (SmartFoxManager.room.ContainsVariable("dogfightBegins")) SmartFoxManager.allVsAll = true;
 					if (SmartFoxManager.room.ContainsVariable("bombCarriersBegins")) SmartFoxManager.bombCarriers = true;
@@ -463,7 +462,7 @@ public class MovingAirplane : MonoBehaviour {
 				DelayedStart();
 				initNumberOfBombs = 1;
 			} else if (SmartFoxManager.zepBegins != -1 || SmartFoxManager.room.ContainsVariable("zepBegins")) {
-				SmartFoxManager.zepBegins = ((UserVariable)SmartFoxManager.room.GetVariable("zepBegins")).GetIntValue();
+				SmartFoxManager.zepBegins = SmartFoxManager.room.GetVariable("zepBegins").GetIntValue();
 				if (SmartFoxManager.zepBegins != -1) {
 					DelayedStart();
 					initNumberOfBombs = 0;
@@ -478,12 +477,12 @@ public class MovingAirplane : MonoBehaviour {
 				initNumberOfBombs = 1;
 				mmanager.centeredText.SetTextAndBegin(LanguageScript.getLanguage("FirstToDestroy"));
 			}
-			if (SmartFoxManager.room.ContainsVariable("tankEnabled") && ((UserVariable)SmartFoxManager.room.GetVariable("tankEnabled")).GetIntValue() == 1) {
+			if (SmartFoxManager.room.ContainsVariable("tankEnabled") && SmartFoxManager.room.GetVariable("tankEnabled").GetIntValue() == 1) {
 				SmartFoxManager.tanksEnabled = true;
 			} else {
 				SmartFoxManager.tanksEnabled = false;
 			}
-			if (SmartFoxManager.room.ContainsVariable("walkEnabled") && ((UserVariable)SmartFoxManager.room.GetVariable("walkEnabled")).GetIntValue() == 1) {
+			if (SmartFoxManager.room.ContainsVariable("walkEnabled") && SmartFoxManager.room.GetVariable("walkEnabled").GetIntValue() == 1) {
 				SmartFoxManager.walkEnabled = true;
 			}
 		} else {

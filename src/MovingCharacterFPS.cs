@@ -169,7 +169,7 @@ public class MovingCharacterFPS : MovingCharacter
 		bool rainFloorSet = false;
 		if(hits.Length>0){
 			
-			float minv = 9e+06f;
+			float minv = 9000000f;
 			currentlyObjectHit = null;
 			for(int i=0;i<hits.Length;i++){
 				GameObject go = hits[i].collider.gameObject;

@@ -138,7 +138,7 @@ public class MovingCharacterParachuter : MovingCharacter
 		bool rainFloorSet = false;
 		if(hits.Length>0){
 			
-			float minv = 9e+06f;
+			float minv = 9000000f;
 			currentlyObjectHit = null;
 			for(int i=0;i<hits.Length;i++){
 					GameObject go = hits[i].collider.gameObject;
@@ -271,9 +271,9 @@ public class MovingCharacterParachuter : MovingCharacter
 	private bool isNearFriendAirport(){
 		if(SmartFoxManager.carrierBegins != -1)
 			return true;
-		if(SmartFoxManager.getAirplaneTeam()==0 && GameObject.Find("takeoff")!=null && sqrDis(GameObject.Find("takeoff").transform.position, transform.position) <=1.20e+07){
+		if(SmartFoxManager.getAirplaneTeam()==0 && GameObject.Find("takeoff")!=null && sqrDis(GameObject.Find("takeoff").transform.position, transform.position) <=12000000f){
 			return true;
-		}else if(SmartFoxManager.getAirplaneTeam()==1 && GameObject.Find("takeoffenemy")!=null && sqrDis(GameObject.Find("takeoffenemy").transform.position, transform.position) <=1.20e+07){
+		}else if(SmartFoxManager.getAirplaneTeam()==1 && GameObject.Find("takeoffenemy")!=null && sqrDis(GameObject.Find("takeoffenemy").transform.position, transform.position) <=12000000f){
 			return true;
 		}
 		return false;

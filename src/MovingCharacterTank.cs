@@ -96,7 +96,7 @@ public class MovingCharacterTank : MovingCharacter{
 		Vector3 spawnPosition = canon.TransformPoint(0,0f,3f);
 		Vector3 direction = canon.TransformDirection(Vector3.forward);
 		
-        bullet.FireWithNetwork(spawnPosition, direction,unchecked((int)0xFFFFFBFF));
+        bullet.FireWithNetwork(spawnPosition, direction,-1025);
 		rotor.FireBullet();
 		
 		if(reloading!=null)
@@ -502,7 +502,7 @@ public class MovingCharacterTank : MovingCharacter{
 		
 		initNumberOfFires = sc.propeller.GunShoot();
 		numberOfFires = sc.propeller.GunShoot();
-		bullet.layermark = unchecked((int)0xFFFFFBFF);
+		bullet.layermark = -1025;
 		
 		hitNumber = initHitNumber;
 		rotor = sc.propeller;

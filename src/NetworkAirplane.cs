@@ -111,15 +111,15 @@ public class NetworkAirplane : MonoBehaviour {
 				}
 			}
 			if (GameObject.Find("airport") != null) {
-				HangarCollider[] flag = GameObject.Find("airport").GetComponentsInChildren<HangarCollider>(true);
-				foreach (HangarCollider f in flag) {
-					f.gameObject.SetActiveRecursively(false);
+				HangarCollider[] hangars = GameObject.Find("airport").GetComponentsInChildren<HangarCollider>(true);
+				foreach (HangarCollider hangar in hangars) {
+					hangar.gameObject.SetActiveRecursively(false);
 				}
 			}
 			if (GameObject.Find("airportenemy") != null) {
-				HangarCollider[] flags = GameObject.Find("airportenemy").GetComponentsInChildren<HangarCollider>(true);
-				foreach (HangarCollider f in flags) {
-					f.gameObject.SetActiveRecursively(false);
+				HangarCollider[] hangars = GameObject.Find("airportenemy").GetComponentsInChildren<HangarCollider>(true);
+				foreach (HangarCollider hangar in hangars) {
+					hangar.gameObject.SetActiveRecursively(false);
 				}
 			}
 		}
@@ -167,9 +167,9 @@ public class NetworkAirplane : MonoBehaviour {
 			zeppelin.rotorSmokes[1].hitsLeft = (float)SmartFoxManager.room.GetVariable("zepFan2").GetDoubleValue();
 			zeppelin.hitsLeft = (float)SmartFoxManager.room.GetVariable("zepLife").GetDoubleValue();
 			if (GameObject.Find("airport") != null) {
-				HangarCollider[] flag = GameObject.Find("airport").GetComponentsInChildren<HangarCollider>(true);
-				foreach (HangarCollider f in flag) {
-					f.gameObject.SetActiveRecursively(false);
+				HangarCollider[] hangars = GameObject.Find("airport").GetComponentsInChildren<HangarCollider>(true);
+				foreach (HangarCollider hangar in hangars) {
+					hangar.gameObject.SetActiveRecursively(false);
 				}
 			}
 		}
@@ -417,7 +417,7 @@ public class NetworkAirplane : MonoBehaviour {
 			parameters.PutFloat("vz",velocity.z);
 			parameters.PutFloat("r",speed);
 			
-			parameters.PutLong("t", Convert.ToInt64(Environment.TickCount));
+			parameters.PutLong("t", Environment.TickCount);
 			parameters.PutInt("c",carrierParented);
 			
 			try {
@@ -461,7 +461,7 @@ public class NetworkAirplane : MonoBehaviour {
 			parameters.PutFloat("vy",velocity.y);
 			parameters.PutFloat("vz",velocity.z);
 			
-			parameters.PutLong("t", Convert.ToInt64(Environment.TickCount));
+			parameters.PutLong("t", Environment.TickCount);
 			parameters.PutInt("c",carrierParented);
 			
 			try {
@@ -510,7 +510,7 @@ public class NetworkAirplane : MonoBehaviour {
 			parameters.PutFloat("vy",velocity.y);
 			parameters.PutFloat("vz",velocity.z);
 			
-			parameters.PutLong("t", Convert.ToInt64(Environment.TickCount));
+			parameters.PutLong("t", Environment.TickCount);
 			parameters.PutInt("c",carrierParented);
 			
 			try {
@@ -544,7 +544,7 @@ public class NetworkAirplane : MonoBehaviour {
 		parameters.PutFloat("vy",velocity.y);
 		parameters.PutFloat("vz",velocity.z);
 		parameters.PutFloat("r",rotor);
-		parameters.PutLong("t", Convert.ToInt64(Environment.TickCount));
+		parameters.PutLong("t", Environment.TickCount);
 		parameters.PutInt("c",carrierParented);
 		
 		try {

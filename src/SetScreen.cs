@@ -247,7 +247,7 @@ public class SetScreen : MonoBehaviour {
 	}
 	private void transposeTransform(GUITexture change) {
 		change.pixelInset = new Rect(CalcWidth(change.pixelInset.x), CalcHeight(change.pixelInset.y),
-			CalcWidth(change.pixelInset.width), (float)CalcHeight(change.pixelInset.height));
+			CalcWidth(change.pixelInset.width), CalcHeight(change.pixelInset.height));
 	}
 	public void StartGame() {
 		this.gameStarted = true;
@@ -406,7 +406,7 @@ public class SetScreen : MonoBehaviour {
 			this.snowParticles[1].particleEmitter.maxEmission = snowQ;
 
 			int quantity = Mathf.Clamp((int)(((movingAirplane.getSpeed() / 50f) * 20f)), Mathf.Min(maxsnow, 5), Mathf.Max(5, maxsnow));
-			this.snowParticles[0].active = movingAirplane.getSpeed() < 70f ? true : false;
+			this.snowParticles[0].active = movingAirplane.getSpeed() < 70f;
 
 			this.snowParticles[0].particleEmitter.minEmission = quantity;
 			this.snowParticles[0].particleEmitter.maxEmission = quantity;
@@ -601,7 +601,7 @@ public class SetScreen : MonoBehaviour {
 			if(hudManager.isTankView()) {
 				float yy = hudManager.tankHud.leftJoystick.position.y;
 				movingAirplane.setMaxSpeed(yy);
-				movingAirplane.setReverse(yy < 0f ? true : false);
+				movingAirplane.setReverse(yy < 0f);
 			}
 		}
 

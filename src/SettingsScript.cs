@@ -26,11 +26,11 @@ public class SettingsScript : MonoBehaviour {
 		return (int)(height * Screen.height / 320.0f);
 	}
 	private void transposeTransform(GUIText change) {
-		change.pixelOffset = new Vector2(CalcWidth(change.pixelOffset.x), (float)CalcHeight(change.pixelOffset.y));
+		change.pixelOffset = new Vector2(CalcWidth(change.pixelOffset.x), CalcHeight(change.pixelOffset.y));
 	}
 	private void transposeTransform(GUITexture change) {
 		change.pixelInset = new Rect(CalcWidth(change.pixelInset.x), CalcHeight(change.pixelInset.y),
-			CalcWidth(change.pixelInset.width), (float)CalcHeight(change.pixelInset.height));
+			CalcWidth(change.pixelInset.width), CalcHeight(change.pixelInset.height));
 	}
 	void FixedUpdate() {
 		Vector3 accelerometerValue = iPhoneInput.acceleration;

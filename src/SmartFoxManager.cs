@@ -632,7 +632,7 @@ public class SmartFoxManager {
   public static bool GetBool(string name, bool defaultValue){
   	if(PlayerPrefs.HasKey(name))
     {
-		return PlayerPrefs.GetInt (name)==1?true:false;
+		return PlayerPrefs.GetInt (name)==1;
     }
     else {
     	return defaultValue;
@@ -1004,7 +1004,7 @@ public class SmartFoxManager {
 			{
 			    if (!rv.Name.EndsWith("Time") && rv.Name.StartsWith("h"))
 			    {
-					DecideHangar(room, rv.Name, int.Parse(((UserVariable)rv).GetStringValue()));
+					DecideHangar(room, rv.Name, int.Parse(rv.GetStringValue()));
 				}							
 			}					
 			Log("Done Joining game room " + room.Name);			    
@@ -1060,7 +1060,7 @@ public class SmartFoxManager {
 		IList<RoomVariable> lrv=room.GetVariables();
 		foreach(RoomVariable rv in lrv)
 		{
-			if (!rv.Name.EndsWith("Time") && rv.Name.StartsWith(hines) && ((UserVariable)rv).GetStringValue()=="1")
+			if (!rv.Name.EndsWith("Time") && rv.Name.StartsWith(hines) && rv.GetStringValue()=="1")
 			{							
 	    		tot++;											
 			}
@@ -1079,7 +1079,7 @@ public class SmartFoxManager {
         // only check hangars information
 	    if (!key.EndsWith("Time") && key.StartsWith("h"))
     	{    	
-        Instance.DecideHangar(room, key, int.Parse(((UserVariable)(room.GetVariable(key))).GetStringValue()));
+        Instance.DecideHangar(room, key, int.Parse(room.GetVariable(key).GetStringValue()));
     	}
     }
 	}

@@ -24,7 +24,7 @@ public class TankRotate : MonoBehaviour {
 		canon.LookAt(destLookAt);
 		if(Time.time > nextFire){
 			nextFire = Time.time + Random.Range(20f, 40f);
-			bullet.Fire(canon.position,canon.forward,(int)-2049);
+			bullet.Fire(canon.position,canon.forward,-2049);
 		}
 	}
 }

@@ -26,7 +26,7 @@ public class WarningMessages : MonoBehaviour {
 		guiText.material.color = c;
 		guiText.text = text;
 		if(timeout>0){
-			Invoke("hideMe",(float)timeout);
+			Invoke("hideMe",timeout);
 		}
 	}
 	

@@ -12,11 +12,11 @@ public class ZepellinCollider : MonoBehaviour, Colisionable {
 	}
 	public void gotHit (float power)
 	{
-		((Colisionable)this.protection).gotHit(power);
+		this.protection.gotHit(power);
 	}
 	public void gotHit (float power, string where)
 	{
-		((Colisionable)this.protection).gotHit(power,where);
+		this.protection.gotHit(power,where);
 	}
 	public void gotBombed (string byWho){
 		this.protection.gotBombed(byWho);
