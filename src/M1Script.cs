@@ -11,7 +11,7 @@ public class M1Script : MonoBehaviour
     public GameObject[] array;
 
     private MissionManager missionManager;
-    private Transform setScreen;
+    private Transform cameraTransform;
     public GameObject arrow;
     public SpriteText guitext;
     public GUIFly entryText;
@@ -24,12 +24,12 @@ public class M1Script : MonoBehaviour
     void Start()
     {
         missionManager = (MissionManager)GameObject.Find("MissionManager").GetComponent(typeof(MissionManager));
-        this.setScreen = ((SetScreen)GameObject.Find("Main Camera").GetComponent(typeof(SetScreen))).transform;
+        this.cameraTransform = ((SetScreen)GameObject.Find("Main Camera").GetComponent(typeof(SetScreen))).transform;
         guitext.SetCamera(GameObject.Find("Camera").camera);
         s1.gameObject.SetActiveRecursively(false);
         // Parenting the arrow to the main camera keeps it in front of the player as the plane
         // moves.
-        arrow.transform.parent = setScreen;
+        arrow.transform.parent = cameraTransform;
         entryText.SetTextAndBegin(LanguageScript.getLanguage("MoveUp"));
     }
 
@@ -41,9 +41,9 @@ public class M1Script : MonoBehaviour
             return;
         }
         // Passing through the current ring (within 20 units of its centre) moves on to the next.
-        if ((setScreen.position - array[currentRing].transform.position).sqrMagnitude < 400f) NextRing();
+        if ((cameraTransform.position - array[currentRing].transform.position).sqrMagnitude < 400f) NextRing();
         //display the arrow only if it's far away from the objectives.
-        if ((setScreen.position - array[currentRing].transform.position).sqrMagnitude > 500000f)
+        if ((cameraTransform.position - array[currentRing].transform.position).sqrMagnitude > 500000f)
         {
             // The arrow appears only beyond a squared distance of 500000, about 707 units, and
             // turns each frame toward the current ring.

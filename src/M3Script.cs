@@ -21,24 +21,24 @@ public class M3Script : MonoBehaviour
         this.missionManager = (MissionManager)GameObject.Find("MissionManager").GetComponent(typeof(MissionManager));
         this.warnings = missionManager.warnings;
 
-        MovingAirplane man = (MovingAirplane)GameObject.Find("airplane").GetComponent(typeof(MovingAirplane));
-        man.initNumberOfBombs = 12;
-        man.numberOfBombs = 12;
+        MovingAirplane airplane = (MovingAirplane)GameObject.Find("airplane").GetComponent(typeof(MovingAirplane));
+        airplane.initNumberOfBombs = 12;
+        airplane.numberOfBombs = 12;
 
-        GameObject ap = (GameObject)missionManager.objectList["airportenemy"];
-        bool activeaps = ap.active;
-        if (!activeaps)
+        GameObject airport = (GameObject)missionManager.objectList["airportenemy"];
+        bool wasActive = airport.active;
+        if (!wasActive)
         {
             // GetComponentsInChildren skips inactive objects here, so the airport is activated
             // briefly to find its hangars and then returned to its earlier state.
-            ap.SetActiveRecursively(true); //need it :-()
+            airport.SetActiveRecursively(true); //need it :-()
         }
-        hangars.AddRange(ap.GetComponentsInChildren(typeof(HangarCollider)));
-        if (!activeaps)
+        hangars.AddRange(airport.GetComponentsInChildren(typeof(HangarCollider)));
+        if (!wasActive)
         {
-            ap.SetActiveRecursively(false); //need it :-()
+            airport.SetActiveRecursively(false); //need it :-()
         }
-        man.AddDistanceObject(s1.gameObject);
+        airplane.AddDistanceObject(s1.gameObject);
     }
 
     // Update is called once per frame

@@ -40,20 +40,20 @@ public class M4Script : MonoBehaviour
             this.s2.rigidbody.position = new Vector3(this.s2.rigidbody.position.x + Random.Range(-1000f, 1000f), this.s2.rigidbody.position.y, this.s2.rigidbody.position.z + Random.Range(-1000f, 1000f));
 
             //activate the base in order to determine the hangars
-            GameObject ap = (GameObject)missionManager.objectList["airport"];
-            bool activeaps = ap.active;
-            if (!activeaps)
+            GameObject airport = (GameObject)missionManager.objectList["airport"];
+            bool wasActive = airport.active;
+            if (!wasActive)
             {
-                ap.SetActiveRecursively(true); //need it :-()
+                airport.SetActiveRecursively(true); //need it :-()
             }
             // Hangars are collected while the airport is forced active, because inactive children
             // are not returned.
-            hangars.AddRange(ap.GetComponentsInChildren(typeof(HangarCollider)));
+            hangars.AddRange(airport.GetComponentsInChildren(typeof(HangarCollider)));
 
             //the enemy will start flying away, when they get close to destination points.
-            GameObject obj = GameObject.Find("hangarsWaypoint");
+            GameObject hangarsWaypoint = GameObject.Find("hangarsWaypoint");
             // Every child of hangarsWaypoint becomes an optional target for both attackers.
-            foreach (Transform t in obj.transform)
+            foreach (Transform t in hangarsWaypoint.transform)
             {
                 this.s1.AddOptional(t);
                 this.s2.AddOptional(t);
@@ -61,9 +61,9 @@ public class M4Script : MonoBehaviour
 
             //disable the Wingman as long as the first enemy does not crash.
             this.s2.gameObject.SetActiveRecursively(false);
-            if (!activeaps)
+            if (!wasActive)
             {
-                ap.SetActiveRecursively(false); //need it :-()
+                airport.SetActiveRecursively(false); //need it :-()
             }
         }
 

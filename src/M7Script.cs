@@ -45,14 +45,14 @@ public class M7Script : MonoBehaviour {
 		
 		// An inactive airport is switched on briefly because GetComponentsInChildren skips
 		// inactive objects, then set back.
-		bool going = airport.active;
+		bool wasActive = airport.active;
 		
-		if(!going)
+		if(!wasActive)
 			airport.SetActiveRecursively(true);
 		
 		hangars.AddRange(airport.GetComponentsInChildren(typeof(HangarCollider)));
 		
-		if(!going)
+		if(!wasActive)
 			airport.SetActiveRecursively(false);
 		
 	}
@@ -73,9 +73,9 @@ public class M7Script : MonoBehaviour {
 		
 			GameObject airport = (GameObject) missionManager.objectList["airport"];
 		
-			bool going = airport.active;
+			bool wasActive = airport.active;
 		
-			if(!going)
+			if(!wasActive)
 				airport.SetActiveRecursively(true);
 		
 			myHangars.AddRange(airport.GetComponentsInChildren(typeof(HangarCollider)));
@@ -90,7 +90,7 @@ public class M7Script : MonoBehaviour {
 				s2.AddOptional(t);
 			}
 		
-			if(!going)
+			if(!wasActive)
 				airport.SetActiveRecursively(false);
 		}
 		

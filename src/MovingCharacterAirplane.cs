@@ -341,19 +341,19 @@ public class MovingCharacterAirplane : MovingCharacter {
 
 	void Update () {
 		SendAirplanePosition ();
-		RaycastHit[] hit = Physics.RaycastAll (getTransform().position, -Vector3.up, Mathf.Infinity, 256);
+		RaycastHit[] hits = Physics.RaycastAll (getTransform().position, -Vector3.up, Mathf.Infinity, 256);
 
 		RaycastHit hit2;
-		bool weather = false;
+		bool rainFloorSet = false;
 
-		if (hit.Length > 0) {
+		if (hits.Length > 0) {
 			float	h = 9000000f;
 			currentlyObjectHit = null;
-			for (int j = 0; j < hit.Length; j++) {
-				GameObject ob = hit [j].collider.gameObject;
+			for (int j = 0; j < hits.Length; j++) {
+				GameObject ob = hits [j].collider.gameObject;
 
 				if (ob.tag == "terrain") {
-					float distance = hit [j].distance;
+					float distance = hits [j].distance;
 					if (currentlyObjectHit != null &&  distance < h && currentlyObjectHit.name == "water") {
 						currentlyObjectHit =  null;
 					}
@@ -369,12 +369,12 @@ public class MovingCharacterAirplane : MovingCharacter {
 							dotInMap.rotation = Quaternion.AngleAxis (- getTransform().eulerAngles.y + 180, Vector3.forward);
 							dotInMap.localPosition = dotPosition;
 
-							if(!weather && SmartFoxManager.weather == WeatherType.Rain){
+							if(!rainFloorSet && SmartFoxManager.weather == WeatherType.Rain){
 								if(h < 20){
-									weather = true;
+									rainFloorSet = true;
 									weatherFloor.gameObject.active = true;
-									weatherFloor.position = hit[j].point;
-									weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up,hit[j].normal);
+									weatherFloor.position = hits[j].point;
+									weatherFloor.rotation = Quaternion.FromToRotation(Vector3.up,hits[j].normal);
 } else {
 									weatherFloor.gameObject.active = false;
 								}
@@ -383,32 +383,32 @@ public class MovingCharacterAirplane : MovingCharacter {
 				} else {
 					if (ob.name == "takeoff" || ob.name == "takeoffenemy") {
 						if (!controlReleased && SmartFoxManager.weather == WeatherType.Rain) {
-							weather = true;
+							rainFloorSet = true;
 							weatherFloor.gameObject.active = true;
-							weatherFloor.position = hit [j].point;
-							weatherFloor.rotation = Quaternion.FromToRotation (Vector3.up, hit [j].normal);
+							weatherFloor.position = hits [j].point;
+							weatherFloor.rotation = Quaternion.FromToRotation (Vector3.up, hits [j].normal);
 						}
 						currentlyObjectHit = ob;
 							} else {
 						if (ob.name.StartsWith("USSTarawaGame")) {
-							h = Mathf.Min (Mathf.Max (hit [j].distance, 0), h);
+							h = Mathf.Min (Mathf.Max (hits [j].distance, 0), h);
 							if (!controlReleased && SmartFoxManager.weather == WeatherType.Rain) {
-								weather = true;
+								rainFloorSet = true;
 								weatherFloor.gameObject.active = true;
-								weatherFloor.position = hit [j].point;
-								weatherFloor.rotation = Quaternion.FromToRotation (Vector3.up, hit [j].normal);
+								weatherFloor.position = hits [j].point;
+								weatherFloor.rotation = Quaternion.FromToRotation (Vector3.up, hits [j].normal);
 							}
 							currentlyObjectHit = ob;							
 						} else {
 							if (ob.name == "water") {
-								float distance = hit [j].distance;
+								float distance = hits [j].distance;
 								if (distance < h) {
 									h = Mathf.Min (Mathf.Max (distance, 0), h);
 									if (!controlReleased && currentlyObjectHit == null && SmartFoxManager.weather == WeatherType.Rain) {
-										weather = true;
+										rainFloorSet = true;
 										weatherFloor.gameObject.active = true;
-										weatherFloor.position = hit [j].point;
-										weatherFloor.rotation = Quaternion.FromToRotation (Vector3.up, hit [j].normal);
+										weatherFloor.position = hits [j].point;
+										weatherFloor.rotation = Quaternion.FromToRotation (Vector3.up, hits [j].normal);
 									}
 									if(currentlyObjectHit == null){
 									currentlyObjectHit = ob;

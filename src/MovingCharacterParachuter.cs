@@ -54,8 +54,8 @@ public class MovingCharacterParachuter : MovingCharacter
 	Rigidbody getRigidbody() {
 		return this.rb == null ? this.rigidbody : this.rb;
 	}
-	public void SetTransform(Transform rigidbody){
-		this.tr = rigidbody;
+	public void SetTransform(Transform transform){
+		this.tr = transform;
 	}
 	Transform getTransform() {
 		return this.tr == null ? this.transform : this.tr;

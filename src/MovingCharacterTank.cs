@@ -76,9 +76,9 @@ public class MovingCharacterTank : MovingCharacter{
         rb = rigidbody;
     }
 
-    public void SetTransform(Transform rigidbody)
+    public void SetTransform(Transform transform)
     {
-        tr = rigidbody;
+        tr = transform;
     }
 
 	public override int dropBomb(){
@@ -229,12 +229,12 @@ public class MovingCharacterTank : MovingCharacter{
 					
 					if(!controlReleased){
 						float mapSize = 7433.2f;
-						float y = 2220.2f - transform.position.x; 
-						float x = 848.9f - transform.position.z;
+						float rx = 2220.2f - transform.position.x; 
+						float rz = 848.9f - transform.position.z;
 						
 						dotPosition = dotInMap.localPosition;
-						dotPosition.x = y * map.width / mapSize + map.transform.localPosition.x;
-						dotPosition.y = x * map.height / mapSize + map.transform.localPosition.y;
+						dotPosition.x = rx * map.width / mapSize + map.transform.localPosition.x;
+						dotPosition.y = rz * map.height / mapSize + map.transform.localPosition.y;
 						
 						dotInMap.rotation = Quaternion.AngleAxis(-transform.eulerAngles.y+180,Vector3.forward);
 						dotInMap.localPosition = dotPosition;
@@ -391,7 +391,7 @@ public class MovingCharacterTank : MovingCharacter{
 		tailPitchRotation = 0f;
 		m_fRollVelocity = 0f;
 
-		float acceleration = 0;
+		float turn = 0;
 		
 		if(!crashed && !controlReleased){
 			if(originalRotation==Quaternion.identity) originalRotation = canon.localRotation;
@@ -403,7 +403,7 @@ public class MovingCharacterTank : MovingCharacter{
 
 	        rotationX = ClampAngle(rotationX, -89, 10);
 	        canon.localRotation = originalRotation * Quaternion.AngleAxis(rotationX, Vector3.right);
-			acceleration = -leftJoystick.position.x;
+			turn = -leftJoystick.position.x;
 		}		
 
 		if(!controlReleased){
@@ -425,7 +425,7 @@ public class MovingCharacterTank : MovingCharacter{
 			}
 			
 			if(!crashed)
-				transform.Rotate(0f, acceleration*-40*Time.deltaTime,0f);
+				transform.Rotate(0f, turn*-40*Time.deltaTime,0f);
 			
 			//tank balance
 			WheelHit hit;

@@ -1558,11 +1558,11 @@ public class NetworkAirplane : MonoBehaviour {
 			SmartFoxManager.gameBegins = gameBeginsCalled;
 			SmartFoxManager.Log("Server says game began " + gameBeginsCalled + " milliseconds ago.");
 			
-			GameObject cityRoot = GameObject.Find("Cloud_Generator");
-			if (cityRoot != null)
+			GameObject cloudRoot = GameObject.Find("Cloud_Generator");
+			if (cloudRoot != null)
 			{
-				CloudC city = cityRoot.GetComponent<CloudC>();
-				city.MoveTimeForward(gameBeginsCalled);
+				CloudC clouds = cloudRoot.GetComponent<CloudC>();
+				clouds.MoveTimeForward(gameBeginsCalled);
 			}
 			else
 			{

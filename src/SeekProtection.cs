@@ -110,11 +110,11 @@ public class SeekProtection : MonoBehaviour, Colisionable {
 		Explode ();
 	}
 	public void dropBomb(){
-		GameObject bullet=(GameObject)Object.Instantiate(bomb,xform.TransformPoint(0,-5,0),xform.rotation);
-		BombTrajectory bcomponent=(BombTrajectory)bullet.GetComponent(typeof(BombTrajectory));
-		bcomponent.ignoreCollision=this.gameObject.tag;
+		GameObject myBomb=(GameObject)Object.Instantiate(bomb,xform.TransformPoint(0,-5,0),xform.rotation);
+		BombTrajectory bombTrajectory=(BombTrajectory)myBomb.GetComponent(typeof(BombTrajectory));
+		bombTrajectory.ignoreCollision=this.gameObject.tag;
 
-		Object.Destroy(bullet,15.0F);
+		Object.Destroy(myBomb,15.0F);
 	}
 	protected void Start() {
 		if (title!=null){
@@ -232,14 +232,14 @@ public class SeekProtection : MonoBehaviour, Colisionable {
 		targetHeading = ((Transform)waypoints[targetwaypoint]).position - xform.position;
 		currentHeading = Vector3.Lerp(currentHeading, targetHeading, Time.deltaTime*4);
 
-		float maxVelocity = Mathf.Clamp(targetHeading.magnitude / 5, 20f,  maxSpeed / 3.6f) * Time.deltaTime;
+		float targetSpeed = Mathf.Clamp(targetHeading.magnitude / 5, 20f,  maxSpeed / 3.6f) * Time.deltaTime;
 
-		float acc = 1f;
-		float idealVelocity = velocity.magnitude;
-		if (idealVelocity > maxVelocity) {
-			acc = -1f;
+		float sign = 1f;
+		float mag = velocity.magnitude;
+		if (mag > targetSpeed) {
+			sign = -1f;
 		}
-		velocity = currentHeading.normalized * (idealVelocity + acc * Time.deltaTime);
+		velocity = currentHeading.normalized * (mag + sign * Time.deltaTime);
 		rigidmember.MovePosition(rigidmember.position + velocity);
 	}
 	

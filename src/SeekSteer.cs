@@ -207,8 +207,8 @@ public class SeekSteer : MonoBehaviour, Colisionable
 	public void dropBomb()
 	{
         GameObject myBomb = (GameObject) Instantiate(bomb, xform.TransformPoint( 0, -5, 0), xform.rotation);
-        BombTrajectory components = (BombTrajectory)myBomb.GetComponent(typeof(BombTrajectory));
-        components.ignoreCollision = gameObject.tag;
+        BombTrajectory bombTrajectory = (BombTrajectory)myBomb.GetComponent(typeof(BombTrajectory));
+        bombTrajectory.ignoreCollision = gameObject.tag;
 		Destroy (myBomb, 15f);		
 	}
 	

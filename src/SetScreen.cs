@@ -39,22 +39,22 @@ public class SetScreen : MonoBehaviour {
 		set {
 			rotatingCamera = value;
 			if(value == true) {
-				Color tina = targetGUI.renderer.sharedMaterial.color;
-				tina.a = .4f;
+				Color translucent = targetGUI.renderer.sharedMaterial.color;
+				translucent.a = .4f;
 				hudManager.setTransparent(true);
-				targetGUI.renderer.sharedMaterial.color = tina;
-				joystickGUI.renderer.sharedMaterial.color = tina;
+				targetGUI.renderer.sharedMaterial.color = translucent;
+				joystickGUI.renderer.sharedMaterial.color = translucent;
 				if(isSimpleCockpit()) {
 					if(targetting != null)
 						targetting.active = false;
 				}
 			} else {
 				if(movingAirplane.closeUp) {
-					Color tina2 = targetGUI.renderer.sharedMaterial.color;
-					tina2.a = 1f;
+					Color opaque = targetGUI.renderer.sharedMaterial.color;
+					opaque.a = 1f;
 					hudManager.setTransparent(false);
-					targetGUI.renderer.sharedMaterial.color = tina2;
-					joystickGUI.renderer.sharedMaterial.color = tina2;
+					targetGUI.renderer.sharedMaterial.color = opaque;
+					joystickGUI.renderer.sharedMaterial.color = opaque;
 					if(isSimpleCockpit()) {
 						if(!hudManager.isPersonView()) {
 							if(targetting != null)
@@ -351,11 +351,11 @@ public class SetScreen : MonoBehaviour {
 					int randomNum = Random.Range(0, this.glassShots.Length);
 					Vector3 position = this.glassShots[randomNum].transform.localPosition;
 					position.x = Random.Range(-140f, 140f);
-					GameObject covilla = (GameObject)Object.Instantiate(this.glassShots[randomNum]);
-					covilla.transform.parent = this.hud;
-					covilla.transform.localPosition = position;
-					covilla.active = true;
-					this.gunshots.Add(covilla);
+					GameObject glassShot = (GameObject)Object.Instantiate(this.glassShots[randomNum]);
+					glassShot.transform.parent = this.hud;
+					glassShot.transform.localPosition = position;
+					glassShot.active = true;
+					this.gunshots.Add(glassShot);
 				}
 				if(SmartFoxManager.Instance.listenFX)
 					this.audio.Play();
@@ -454,11 +454,11 @@ public class SetScreen : MonoBehaviour {
 			if(distance > 1f && distance < maxDistance) {
 				if(distance < 2f) {
 					if(this.airplayer.display) {
-						Color tina2 = targetGUI.renderer.sharedMaterial.color;
-						tina2.a = 1f;
+						Color opaque = targetGUI.renderer.sharedMaterial.color;
+						opaque.a = 1f;
 						hudManager.setTransparent(false);
-						targetGUI.renderer.sharedMaterial.color = tina2;
-						joystickGUI.renderer.sharedMaterial.color = tina2;
+						targetGUI.renderer.sharedMaterial.color = opaque;
+						joystickGUI.renderer.sharedMaterial.color = opaque;
 						if(targetting != null) {
 							if(isSimpleCockpit() || hudManager.isPersonView()) {
 								if(!hudManager.isTankView())
@@ -471,11 +471,11 @@ public class SetScreen : MonoBehaviour {
 					}
 				} else {
 					if(!this.airplayer.display) {
-						Color tina = targetGUI.renderer.sharedMaterial.color;
-						tina.a = .4f;
+						Color translucent = targetGUI.renderer.sharedMaterial.color;
+						translucent.a = .4f;
 						hudManager.setTransparent(true);
-						targetGUI.renderer.sharedMaterial.color = tina;
-						joystickGUI.renderer.sharedMaterial.color = tina;
+						targetGUI.renderer.sharedMaterial.color = translucent;
+						joystickGUI.renderer.sharedMaterial.color = translucent;
 						if(targetting != null) {
 							if(isSimpleCockpit() || hudManager.isPersonView()) {
 								if(!hudManager.isTankView())
@@ -607,22 +607,21 @@ public class SetScreen : MonoBehaviour {
 
 	}
 	private string reactCollision(RaycastHit hit, GameObject obj, Rigidbody rigid) {
-		string tag = obj.tag;
 		SmartFoxManager.Log("selected with:" + obj.name);
-		Colisionable shot = null;
+		Colisionable colisionable = null;
 		if(obj.name == "wings" || obj.name == "chasis" || obj.name == "canope"
 		|| obj.name.StartsWith("preParachuter")) {
-			shot = (Colisionable)rigid.gameObject.GetComponent(typeof(Colisionable));
+			colisionable = (Colisionable)rigid.gameObject.GetComponent(typeof(Colisionable));
 
-			if(shot != null) {
-				return shot.getName();
+			if(colisionable != null) {
+				return colisionable.getName();
 			}
 		} else {
-			shot = (Colisionable)obj.GetComponent(typeof(Colisionable));
+			colisionable = (Colisionable)obj.GetComponent(typeof(Colisionable));
 		}
-		if(shot != null) {
-			Debug.Log("react collision:" + shot.getName());
-			return shot.getName();
+		if(colisionable != null) {
+			Debug.Log("react collision:" + colisionable.getName());
+			return colisionable.getName();
 		}
 		return null;
 	}

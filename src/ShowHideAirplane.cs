@@ -81,26 +81,26 @@ public class ShowHideAirplane : MonoBehaviour {
 		}
 	}
 	void SetLocation(float posx, float posy, float posz,float rotx, float roty, float rotz) {
-		Transform p1 = lightSource.parent;
-		Transform p2 = myCamera.parent;
+		Transform lightParent = lightSource.parent;
+		Transform cameraParent = myCamera.parent;
 		lightSource.parent = airplane;
 		myCamera.parent = airplane;
 		airplane.position = new Vector3(posx,posy,posz);
 		airplane.rotation = Quaternion.Euler(rotx,roty,rotz);
 		
 		Debug.Log("airplane position:" + airplane.position + "airplane rotation" + airplane.eulerAngles+ " local:" + airplane.localEulerAngles);
-		lightSource.parent = p1;
-		myCamera.parent = p2;
+		lightSource.parent = lightParent;
+		myCamera.parent = cameraParent;
 	}
 	void SetLookAt(Vector3 lookAt)
 	{
-		Transform p1 = lightSource.parent;
-		Transform p2 = myCamera.parent;
+		Transform lightParent = lightSource.parent;
+		Transform cameraParent = myCamera.parent;
 		lightSource.parent = airplane;
 		myCamera.parent = airplane;
 		airplane.LookAt(lookAt);
-		lightSource.parent = p1;
-		myCamera.parent = p2;
+		lightSource.parent = lightParent;
+		myCamera.parent = cameraParent;
 	}
 	
 	public void InitParachuter() {
@@ -148,15 +148,15 @@ public class ShowHideAirplane : MonoBehaviour {
 		
 		
 		Vector3 posTank = airplane.position;
-		Vector3 normalPoint = Vector3.up;
+		Vector3 groundNormal = Vector3.up;
 		RaycastHit hit;
 		if (Physics.Raycast(airplane.position+Vector3.up * 4, Vector3.down, out hit, 50,1 << 8)) {
 			posTank = hit.point;
-			normalPoint = hit.normal;
+			groundNormal = hit.normal;
 		}
 
 		SetLocation(posTank.x,posTank.y+1,posTank.z,airplane.rotation.eulerAngles.x,airplane.rotation.eulerAngles.y,airplane.rotation.eulerAngles.z);
-		SetLookAt(airplane.position + Vector3.Cross(airplane.right, normalPoint));
+		SetLookAt(airplane.position + Vector3.Cross(airplane.right, groundNormal));
 		
 		Quaternion planeRot = transform.rotation;
 		 

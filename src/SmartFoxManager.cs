@@ -728,14 +728,14 @@ public class SmartFoxManager {
 		catch (Exception e)
 		{
 			
-			string uncompleted = e.ToString();
-			Log (uncompleted);
+			string errorText = e.ToString();
+			Log (errorText);
 		    UnregisterSFSSceneCallbacks();	
 		    if (PlayerPrefs.HasKey("serverip")){
 		    	PlayerPrefs.DeleteKey("serverip");    	
 		    }
 		    PlayerPrefs.Save();
-		    return uncompleted;
+		    return errorText;
 		}
 		return null;
 	}
@@ -954,25 +954,25 @@ public class SmartFoxManager {
 		smartFox.Disconnect();		
 	}
     
-    public void DecideHangar(Room room, string oName, int exploded){
+    public void DecideHangar(Room room, string oName, int standing){
     	if (!oName.EndsWith("Time") && oName.StartsWith("h"))
     	{
 	   		Log("entering:"+oName);                        						
-	   		GameObject game=GameObject.Find(oName);
-	   		if (game==null)
+	   		GameObject hangar=GameObject.Find(oName);
+	   		if (hangar==null)
 	   		{
 	   			return;
 	   		}
-	   		Log ("variable:"+oName+" value:"+exploded);										
-			HangarCollider[] col=game.transform.GetComponentsInChildren<HangarCollider>(true);			
+	   		Log ("variable:"+oName+" value:"+standing);										
+			HangarCollider[] col=hangar.transform.GetComponentsInChildren<HangarCollider>(true);			
 			if (col!=null && col.Length>0)
 			{						
 				Log ("found collider:"+oName);
-				if ((exploded==0 && col[0].destroyed) || (exploded==1 && !col[0].destroyed))
+				if ((standing==0 && col[0].destroyed) || (standing==1 && !col[0].destroyed))
 				{
 										
 				} else {
-					if (exploded==0)
+					if (standing==0)
 					{					
 						Log("hangar "+oName+" was bombed");
 						col[0].gotBombed(null);
@@ -1056,11 +1056,11 @@ public class SmartFoxManager {
 	}
 	public int getFriendsHangarCount(){
 		int tot=0;		
-		string hines = Connection.MySelf.GetVariable("type").GetStringValue()=="a"?"hf":"he";		
+		string hangarPrefix = Connection.MySelf.GetVariable("type").GetStringValue()=="a"?"hf":"he";		
 		IList<RoomVariable> lrv=room.GetVariables();
 		foreach(RoomVariable rv in lrv)
 		{
-			if (!rv.Name.EndsWith("Time") && rv.Name.StartsWith(hines) && rv.GetStringValue()=="1")
+			if (!rv.Name.EndsWith("Time") && rv.Name.StartsWith(hangarPrefix) && rv.GetStringValue()=="1")
 			{							
 	    		tot++;											
 			}

@@ -430,26 +430,26 @@ public class ZepellinWay : MonoBehaviour, Colisionable, ColisionableZep
 	/// </summary>
 	public ArrayList GetGameObjectTransforms(GameObject o){
 		
-		ArrayList m = new ArrayList();
+		ArrayList result = new ArrayList();
 		
 		if(o != null){
        	
-		Component[] hints = o.GetComponentsInChildren(typeof(Transform));
+		Component[] children = o.GetComponentsInChildren(typeof(Transform));
 		
-		foreach(Transform j in hints){
-			if(j != o.transform){
-				m.Add(j);
+		foreach(Transform child in children){
+			if(child != o.transform){
+				result.Add(child);
 			}
 		}
 		
 		 
 			// sort transform array by  name
-			m.Sort(new NameComparer());
+			result.Sort(new NameComparer());
 			
            
 		}
 
-		return m;
+		return result;
 	
 	}
 	
@@ -488,17 +488,17 @@ public class ZepellinWay : MonoBehaviour, Colisionable, ColisionableZep
 		// that is 0.4 units.
 		float targetSpeed = Mathf.Clamp(targetHeading.magnitude/5, 5.95f, maxSpeed/3.6f) * Time.deltaTime;
 		
-		float currentSpeed = 1.0f;
+		float sign = 1.0f;
 		
-		float m = velocity.magnitude;
+		float mag = velocity.magnitude;
 		
 		// Speed rises by deltaTime below the target and falls above it, so it hovers near the
 		// target instead of jumping to it.
-		if(m > targetSpeed){
-			currentSpeed = -1.0f;
+		if(mag > targetSpeed){
+			sign = -1.0f;
 		}
 		
-		velocity = currentHeading.normalized * (m + currentSpeed * Time.deltaTime);
+		velocity = currentHeading.normalized * (mag + sign * Time.deltaTime);
 		
 		
 		rigidmember.MovePosition(rigidmember.position + velocity);
@@ -557,21 +557,21 @@ public class ZepellinWay : MonoBehaviour, Colisionable, ColisionableZep
 	/// </summary>
 	private Closest getClosestEnemy(){
 		
-		Closest m = new Closest();
-		m.position = Vector3.zero;
-		m.distance = 1000000f;
+		Closest closest = new Closest();
+		closest.position = Vector3.zero;
+		closest.distance = 1000000f;
 		
 		for(int i = 0; i < enemies.Length; i++){
 			if(enemies[i] != null){
 				float d = sqrDis(xform.position, enemies[i].transform.position);
-				if(d < m.distance){
-					m.distance = d;
-					m.position = enemies[i].transform.position;
+				if(d < closest.distance){
+					closest.distance = d;
+					closest.position = enemies[i].transform.position;
 					
 				}
 			}
 		}
-		return m;
+		return closest;
 	}
 	
 	
@@ -609,10 +609,10 @@ public class ZepellinWay : MonoBehaviour, Colisionable, ColisionableZep
 				// Uses displayTitle from the previous frame, because it is recomputed further
 				// down.
 				showTitle = true;
-				Vector2 m = title.transform.position;
-				m.x = positionOnScreen.x;
-				m.y = positionOnScreen.y;
-				title.transform.position = m;
+				Vector2 titlePosition = title.transform.position;
+				titlePosition.x = positionOnScreen.x;
+				titlePosition.y = positionOnScreen.y;
+				title.transform.position = titlePosition;
 			}else{
 				showTitle = false;
 			}
