@@ -10,10 +10,6 @@ public class ControlsMenu : MonoBehaviour
 	public MainMenu mainMenu;
 	public UIStateToggleBtn ycoordinate;
 
-	public ControlsMenu()
-	{
-	}
-
 	private void Awake()
 	{
 		useGUILayout = false;

@@ -10,9 +10,9 @@ public class GraphicsMenu : MonoBehaviour
 
 	private void Start()
 	{
-		shadow.SetToggleState((!SmartFoxManager.Instance.displayProjector) ? 1 : 0);
-		terrain.SetToggleState((!SmartFoxManager.Instance.displayTerrainDetail) ? 1 : 0);
-		clouds.SetToggleState((!SmartFoxManager.Instance.displayClouds) ? 1 : 0);
+		shadow.SetToggleState(SmartFoxManager.Instance.displayProjector ? 0 : 1);
+		terrain.SetToggleState(SmartFoxManager.Instance.displayTerrainDetail ? 0 : 1);
+		clouds.SetToggleState(SmartFoxManager.Instance.displayClouds ? 0 : 1);
 	}
 
 	public void Save()

@@ -82,16 +82,16 @@ public class LevelBar : MonoBehaviour
             // first line above the rank.
             if (SmartFoxManager.Connection.MySelf.ContainsVariable("clanid") && SmartFoxManager.Connection.MySelf.GetVariable("clanid").GetIntValue() != -1)
             {
-                rankName.Text = System.String.Concat(SmartFoxManager.Connection.MySelf.GetVariable("clan").GetStringValue(), "\n", Ranks.getRankName(SmartFoxManager.rankId), " (", SmartFoxManager.rankId, ")");
+                rankName.Text = SmartFoxManager.Connection.MySelf.GetVariable("clan").GetStringValue() + "\n" + Ranks.getRankName(SmartFoxManager.rankId) + " (" + SmartFoxManager.rankId + ")";
             }
             else
             {
-                rankName.Text = System.String.Concat(Ranks.getRankName(SmartFoxManager.rankId), " (", SmartFoxManager.rankId, ")");
+                rankName.Text = Ranks.getRankName(SmartFoxManager.rankId) + " (" + SmartFoxManager.rankId + ")";
             }
             if (SmartFoxManager.Instance.listenFX)
             {
                 audio.Play();
-                popup.setText(System.String.Concat("Level Up!\n", Ranks.getRankName(value)), 5);
+                popup.setText("Level Up!\n" + Ranks.getRankName(value), 5);
             }
         }
     }
@@ -110,7 +110,7 @@ public class LevelBar : MonoBehaviour
                 return;
             }
             m_currentExperience = value;
-            title.Text = System.String.Concat(tempExperience + currentExperience, " / ", maxExperience);
+            title.Text = tempExperience + currentExperience + " / " + maxExperience;
         }
     }
 
@@ -131,7 +131,7 @@ public class LevelBar : MonoBehaviour
             m_tempExperience = value;
             // The label shows capped current plus pending over the maximum, which is 100 / 100 in
             // that example.
-            title.Text = System.String.Concat(tempExperience + currentExperience, " / ", maxExperience);
+            title.Text = tempExperience + currentExperience + " / " + maxExperience;
         }
     }
 
@@ -148,7 +148,7 @@ public class LevelBar : MonoBehaviour
                 return;
             }
             m_maxExperience = value;
-            title.Text = System.String.Concat(tempExperience + currentExperience, " / ", maxExperience);
+            title.Text = tempExperience + currentExperience + " / " + maxExperience;
         }
     }
 
@@ -162,11 +162,11 @@ public class LevelBar : MonoBehaviour
 
         if (SmartFoxManager.Connection.MySelf.ContainsVariable("clanid") && SmartFoxManager.Connection.MySelf.GetVariable("clanid").GetIntValue() != -1)
         {
-            rankName.Text = System.String.Concat(SmartFoxManager.Connection.MySelf.GetVariable("clan").GetStringValue(), "\n", Ranks.getRankName(SmartFoxManager.rankId), " (", SmartFoxManager.rankId, ")");
+            rankName.Text = SmartFoxManager.Connection.MySelf.GetVariable("clan").GetStringValue() + "\n" + Ranks.getRankName(SmartFoxManager.rankId) + " (" + SmartFoxManager.rankId + ")";
         }
         else
         {
-            rankName.Text = System.String.Concat(Ranks.getRankName(SmartFoxManager.rankId), " (", SmartFoxManager.rankId, ")");
+            rankName.Text = Ranks.getRankName(SmartFoxManager.rankId) + " (" + SmartFoxManager.rankId + ")";
         }
         this.xScale = Screen.width / 480f;
         this.yScale = Screen.height / 320f;
@@ -177,7 +177,7 @@ public class LevelBar : MonoBehaviour
         this.savings.Text = SmartFoxManager.savings.ToString("#,#");
         // With the starting values of 100 each, pending is capped to 0 and the label reads 100 /
         // 100 until the setters change it.
-        this.title.Text = System.String.Concat(tempExperience + currentExperience, " / ", maxExperience);
+        this.title.Text = tempExperience + currentExperience + " / " + maxExperience;
         badgePosition = new Rect(157f * xScale, (5f + Ranks.getVerticalPos(rankId)) * yScale, 16f * xScale, 16f * yScale);
     }
     public void OnGUI()

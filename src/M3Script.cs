@@ -23,7 +23,7 @@ public class M3Script : MonoBehaviour
 
         MovingAirplane airplane = (MovingAirplane)GameObject.Find("airplane").GetComponent(typeof(MovingAirplane));
         airplane.initNumberOfBombs = 12;
-        airplane.numberOfBombs = 12;
+        airplane.numberOfBombs = airplane.initNumberOfBombs;
 
         GameObject airport = (GameObject)missionManager.objectList["airportenemy"];
         bool wasActive = airport.active;

@@ -85,7 +85,7 @@ public class MissionManager : MonoBehaviour {
 			case 6:Destroy(GameObject.Find("M6"));		break;
 			case 7:Destroy(GameObject.Find("M7"));		break;
 			default:									break;
-		};
+		}
 		if(multiplayer && !SmartFoxManager.autoBot){
 			Destroy(GameObject.Find("Multiplayer")); 
 		}

@@ -481,7 +481,7 @@ public class MovingCharacterAirplane : MovingCharacter {
 				if(isWater() && !displayingWater && (int)(waterTimer - Time.time) <= 0){
 					displayingWater = true;
 					warnings.setText (LanguageScript.getLanguage ("OnWater"), Color.red, 4);
-					Invoke(("SinkAirplane"),7);
+					Invoke("SinkAirplane",7);
 				}
 			}
 		}

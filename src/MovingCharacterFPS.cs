@@ -295,8 +295,7 @@ public class MovingCharacterFPS : MovingCharacter
    {
       get
       {
-	float temp = leftJoystick.position.x;
-	 return temp;
+	return leftJoystick.position.x;
       }
       }
 	void FixedUpdate() {
@@ -365,7 +364,7 @@ public class MovingCharacterFPS : MovingCharacter
 		rotor = sc.propeller;
 
 		initNumberOfFires =42;
-		numberOfFires  = 42;
+		numberOfFires  = initNumberOfFires;
 		bullet.layermark = -1025;
 		hitNumber=1;
 		

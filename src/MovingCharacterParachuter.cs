@@ -249,7 +249,7 @@ public class MovingCharacterParachuter : MovingCharacter
 		rotor = sc.propeller;
 
 		initNumberOfFires =42;
-		numberOfFires  = 42;
+		numberOfFires  = initNumberOfFires;
 		bullet.layermark = -1025;
 		hitNumber=1;
 

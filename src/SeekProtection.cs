@@ -362,11 +362,10 @@ public class SeekProtection : MonoBehaviour, Colisionable {
 					targetwaypoint=0;
   					AddTransforms(optional);
 				}
-			} else if(target!=null && optional.Contains(waypoints[targetwaypoint])) {{
-					waypoints.Clear();
-					targetwaypoint=0;
-					AddTransforms(target);
-				}
+			} else if(target!=null && optional.Contains(waypoints[targetwaypoint])) {
+				waypoints.Clear();
+				targetwaypoint=0;
+				AddTransforms(target);
 			}
 		}
 		if(followTarget){
